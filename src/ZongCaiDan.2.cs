@@ -74,6 +74,31 @@ namespace CybeRix
         }
 
         /// <summary>
+        /// Appends a new idle retainer to MenKe_Now and returns its index, or -1 when it can't.
+        /// 种族 is the gender (0/1), 技能 the skill kind 1..6, 天赋 0 = 无, 品性 0 = 随机.
+        /// </summary>
+        internal static int 生成门客(int 种族, int 技能, int 天赋, int 品性)
+        {
+            try
+            {
+                if (Mainload.MenKe_Now == null || 技能 < 1 || 技能 >= 技能名.Length) return -1;
+                long 最大 = 0;
+                foreach (List<string> 行 in Mainload.MenKe_Now) { long 号; if (行 != null && 行.Count > 0 && long.TryParse(行[0], out 号) && 号 > 最大) 最大 = 号; }
+                string 新ID = (最大 + 1).ToString();
+                if (品性 <= 0 || 品性 >= 品性名.Length) 品性 = TrueRandom.GetRanom(品性名.Length - 1) + 1;
+                int 天赋值 = 天赋 > 0 ? 50 + TrueRandom.GetRanom(51) : 0;
+                // [2] is laid out as Member_now[4]: name|品性|天赋|天赋值|性别|寿元|技能|幸运|0|喜好.
+                string 资料 = "门客" + 新ID + "|" + 品性 + "|" + 天赋 + "|" + 天赋值 + "|" + 种族 + "|" + (60 + TrueRandom.GetRanom(21)) + "|" + 技能 + "|" + TrueRandom.GetRanom(101) + "|0|0";
+                Mainload.MenKe_Now.Add(new List<string> {
+                    新ID, "0", 资料, "20",
+                    (10 + TrueRandom.GetRanom(51)).ToString(), (10 + TrueRandom.GetRanom(51)).ToString(), (10 + TrueRandom.GetRanom(51)).ToString(),
+                    "0", "0", "0|null|null", "0", "0", "0", "0", "0", "0", "20" });
+                return Mainload.MenKe_Now.Count - 1;
+            }
+            catch (Exception 异常) { 日志?.LogWarning("生成门客失败：" + 异常.Message); return -1; }
+        }
+
+        /// <summary>
         /// Returns 0 for null or unparsable text, so bad fields add or subtract nothing.
         /// </summary>
         private static float 读浮点(string 文本)
@@ -178,6 +203,95 @@ namespace CybeRix
                 return true;
             }
             catch { return false; }
+        }
+
+        private void 绘制门客页(float x, float y, float w, float h)
+        {
+            GUI.Label(new Rect(x, y, w, 40), "门客修改", 标题样式);
+            if (GUI.Button(new Rect(x + w - 150, y + 2, 150, 34), "解除工作…", 小按钮样式)) { 门客解除面板开 = true; return; }
+            float 行y = y + 44;
+            GUI.Label(new Rect(x, 行y + 2, 60, 28), "性别", 正文样式);
+            string[] 性别名 = { "全部", "女", "男" };
+            for (int i = -1; i <= 1; i++)
+                if (选择钮(new Rect(x + 62 + (i + 1) * 56, 行y, 52, 28), 性别名[i + 1], 门客_性别筛选 == i)) 门客_性别筛选 = i;
+            GUI.Label(new Rect(x + 240, 行y + 2, 60, 28), "技能", 正文样式);
+            for (int i = 0; i < 技能名.Length; i++)
+                if (选择钮(new Rect(x + 300 + i * 56, 行y, 52, 28), 技能名[i], 门客_技能筛选 == i)) 门客_技能筛选 = i;
+            行y += 32;
+            GUI.Label(new Rect(x, 行y + 2, 60, 28), "天赋", 正文样式);
+            for (int i = -1; i < 天赋名.Length; i++)
+                if (选择钮(new Rect(x + 62 + (i + 1) * 56, 行y, 52, 28), i < 0 ? "全部" : 天赋名[i], 门客_天赋 == i)) 门客_天赋 = i;
+            行y += 34;
+
+            // A retainer passes when each filter is "all" or matches its name segment: 4 gender, 6 skill, 2 talent.
+            List<List<string>> 表 = new List<List<string>>();
+            try
+            {
+                foreach (List<string> 门客 in Mainload.MenKe_Now)
+                {
+                    if (门客 == null || 门客.Count < 17) continue;
+                    string[] 段 = 门客[2].Split('|');
+                    if (段.Length < 7) continue;
+                    if (门客_性别筛选 >= 0 && 段[4] != 门客_性别筛选.ToString()) continue;
+                    if (门客_技能筛选 > 0 && 段[6] != 门客_技能筛选.ToString()) continue;
+                    if (门客_天赋 >= 0 && 段[2] != 门客_天赋.ToString()) continue;
+                    表.Add(门客);
+                }
+            }
+            catch { }
+            GUI.Label(new Rect(x, 行y, w, 26), "符合条件的门客：" + 表.Count + " 名", 正文样式);
+            行y += 28;
+            float 列表高 = Mathf.Max(120, h - (行y - y) - 186);
+            Rect 视口 = new Rect(x, 行y, w, 列表高);
+            禁止拖动区域.Add(视口);
+            门客解除滚动 = GUI.BeginScrollView(视口, 门客解除滚动, new Rect(0, 0, w - 20, Mathf.Max(列表高, 表.Count * 28 + 4)));
+            for (int n = 0; n < 表.Count; n++)
+            {
+                string 行文 = "";
+                try
+                {
+                    string[] 段 = 表[n][2].Split('|');
+                    int 技, 赋; int.TryParse(段[6], out 技); int.TryParse(段[2], out 赋);
+                    行文 = 段[0] + "　" + (段[4] == "1" ? "男" : "女") + "　" + (技 > 0 && 技 < 技能名.Length ? 技能名[技] : "?") + "　天赋 " + (赋 >= 0 && 赋 < 天赋名.Length ? 天赋名[赋] : "?")
+                        + "　" + 表[n][3] + " 岁　经商 " + 表[n][4] + " 乡务 " + 表[n][5] + " 管家 " + 表[n][6] + (表[n][页_物品] == "0" ? "　空闲" : "");
+                }
+                catch { }
+                GUI.Label(new Rect(4, n * 28 + 2, w - 30, 26), 行文, 正文样式);
+            }
+            GUI.EndScrollView();
+            行y += 列表高 + 6;
+
+            GUI.Label(new Rect(x, 行y + 2, 80, 28), "新增门客", 副标题样式);
+            for (int i = 0; i <= 1; i++)
+                if (选择钮(new Rect(x + 90 + i * 56, 行y, 52, 28), 性别名[i + 1], 门客_新增性别 == i)) 门客_新增性别 = i;
+            for (int i = 1; i < 技能名.Length; i++)
+                if (选择钮(new Rect(x + 210 + (i - 1) * 56, 行y, 52, 28), 技能名[i], 门客_新增技能 == i)) 门客_新增技能 = i;
+            for (int i = 0; i < 天赋名.Length; i++)
+                if (选择钮(new Rect(x + 560 + i * 56, 行y, 52, 28), 天赋名[i], 门客_新增天赋 == i)) 门客_新增天赋 = i;
+            行y += 32;
+            for (int i = 0; i < 品性名.Length; i++)
+                if (选择钮(new Rect(x + (i % 8) * 62, 行y + (i / 8) * 32, 58, 28), 品性名[i], 门客_新增品性 == i)) 门客_新增品性 = i;
+            GUI.Label(new Rect(x + 510, 行y + 34, 50, 28), "数量", 正文样式);
+            门客_数量输入 = 画输入框(new Rect(x + 560, 行y + 32, 70, 30), 门客_数量输入, 3);
+            if (GUI.Button(new Rect(x + 640, 行y + 32, 110, 30), "生成", 按钮样式))
+            {
+                // An empty or bad count makes one; at most 100 at a time.
+                int 数 = Mathf.Clamp(取整(门客_数量输入), 1, 100), 成 = 0;
+                for (int i = 0; i < 数; i++) if (生成门客(门客_新增性别, 门客_新增技能, 门客_新增天赋, 门客_新增品性) >= 0) 成++;
+                提示文字 = "已生成 " + 成 + " 名门客"; 提示倒计时 = 300;
+            }
+            行y += 72;
+
+            门客打工开 = GUI.Toggle(new Rect(x, 行y, 200, 28), 门客打工开, " 空闲门客自动打工", 开关样式);
+            门客交易开 = GUI.Toggle(new Rect(x + 210, 行y, 200, 28), 门客交易开, " 空闲门客自动交易", 开关样式);
+            配置_门客打工.Value = 门客打工开;
+            配置_门客交易.Value = 门客交易开;
+            if (GUI.Button(new Rect(x + 420, 行y - 2, 150, 32), "立即安排一次", 按钮样式)) 门客自动安排(true);
+            永远20岁开 = GUI.Toggle(new Rect(x + 590, 行y, 200, 28), 永远20岁开, " 门客永远 20 岁", 开关样式);
+            配置_永远20岁.Value = 永远20岁开;
+            行y += 32;
+            GUI.Label(new Rect(x, 行y, w, 26), "自动安排只在城市 / 商业街场景里进行，每 2 秒一次；手动安排会把解除过的门客重新算进来。", 提示样式);
+            if (提示倒计时 > 0) GUI.Label(new Rect(x, 行y + 28, w, 26), 提示文字, 提示样式);
         }
 
         private void 绘制门客解除页(float x, float y, float w, float h)

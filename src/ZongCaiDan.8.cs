@@ -403,12 +403,68 @@ namespace CybeRix
             }
         }
 
+        private void 绘制商铺页(float x, float y, float w, float h)
+        {
+            GUI.Label(new Rect(x, y, w, 44f), "商铺修改", 标题样式);
+            GUI.Label(new Rect(x, y + 50f, w, 28f), "只动自家商铺；要在商业街场景里才读得到商铺。", 正文样式);
+            商铺升满 = GUI.Toggle(new Rect(x, y + 92f, 260f, 30f), 商铺升满, " 自动升满商铺（钱够才升）", 开关样式);
+            商铺招满 = GUI.Toggle(new Rect(x + 270f, y + 92f, 260f, 30f), 商铺招满, " 自动招满仆人", 开关样式);
+            配置_商铺升满.Value = 商铺升满;
+            配置_商铺招满.Value = 商铺招满;
+            GUI.Label(new Rect(x, y + 140f, 150f, 30f), "营收费率（%）", 正文样式);
+            商铺费率输入 = 画输入框(new Rect(x + 154f, y + 140f, 120f, 32f), 商铺费率输入, 9);
+            if (GUI.Button(new Rect(x + 286f, y + 140f, 100f, 32f), "应用", 按钮样式))
+            {
+                float 百分;
+                // Only a positive number is taken; 200 doubles the revenue of the player's shops.
+                if (float.TryParse((商铺费率输入 ?? "").Trim(), out 百分) && 百分 > 0f)
+                {
+                    商铺营收费率 = 百分 / 100f;
+                    配置_商铺费率.Value = 百分;
+                    商铺费率输入 = 百分.ToString("0.##");
+                    提示文字 = "商铺营收费率已设为 " + 商铺费率输入 + "%";
+                }
+                else 提示文字 = "费率要填大于 0 的数字：" + 商铺费率输入;
+                提示倒计时 = 300;
+            }
+            GUI.Label(new Rect(x + 398f, y + 146f, w - 398f, 26f), "当前 ×" + 商铺营收费率.ToString("0.##"), 提示样式);
+            if (GUI.Button(new Rect(x, y + 190f, 150f, 34f), "立即执行一次", 按钮样式)) 执行自动商铺(true);
+            GUI.Label(new Rect(x, y + 236f, w, 26f), "开着的项每 2 秒检查一次；100% = 原版营收。", 提示样式);
+            if (提示倒计时 > 0) GUI.Label(new Rect(x, y + 268f, w, 26f), 提示文字, 提示样式);
+        }
+
+        private void 绘制通用页(float x, float y, float w, float h)
+        {
+            GUI.Label(new Rect(x, y, w, 44f), "通用修改", 标题样式);
+            GUI.Label(new Rect(x, y + 50f, 300f, 30f), "当前金钱：" + 大数显示(读金钱()), 正文样式);
+            金钱输入 = 画输入框(new Rect(x + 310f, y + 50f, 220f, 32f), 金钱输入, 19);
+            if (GUI.Button(new Rect(x + 540f, y + 50f, 100f, 32f), "设置", 按钮样式))
+            {
+                写金钱(取长整(金钱输入));
+                提示文字 = "金钱已设为 " + 大数显示(读金钱()); 提示倒计时 = 300;
+            }
+            GUI.Label(new Rect(x, y + 92f, 300f, 30f), "当前元宝：" + 大数显示(读元宝()), 正文样式);
+            元宝输入 = 画输入框(new Rect(x + 310f, y + 92f, 220f, 32f), 元宝输入, 10);
+            if (GUI.Button(new Rect(x + 540f, y + 92f, 100f, 32f), "设置", 按钮样式))
+            {
+                写元宝(取长整(元宝输入));
+                提示文字 = "元宝已设为 " + 大数显示(读元宝()); 提示倒计时 = 300;
+            }
+            GUI.Label(new Rect(x, y + 136f, w, 26f), "填整数；负数当 0，元宝最多 2147483647。", 提示样式);
+            if (提示倒计时 > 0) GUI.Label(new Rect(x, y + 168f, w, 26f), 提示文字, 提示样式);
+        }
+
         // ---------- 通用组件 ----------
         private string 画输入框(Rect 区域, string 值, int 最大长度)
         {
             // Registering the field's rect stops a click inside it from starting a window drag.
             禁止拖动区域.Add(区域);
             return GUI.TextField(区域, 值 ?? "", 最大长度, 输入样式);
+        }
+
+        private bool 选择钮(Rect 区域, string 文本, bool 选中)
+        {
+            return GUI.Button(区域, 文本, 选中 ? 选中按钮样式 : 小按钮样式);
         }
 
         private void 处理拖动()
