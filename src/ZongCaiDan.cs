@@ -305,6 +305,17 @@ namespace CybeRix
             }
             catch { }
 
+            // Every 2 s of unscaled time the automatic routines that are on run once.
+            自动计时 += Time.unscaledDeltaTime;
+            if (自动计时 >= 2f) { 自动计时 = 0f; if (自动伺候) 执行自动伺候(false); }
+            商铺计时 += Time.unscaledDeltaTime;
+            if (商铺计时 >= 2f)
+            {
+                商铺计时 = 0f;
+                if (商铺升满 || 商铺招满) 执行自动商铺(false);
+                if (门客打工开 || 门客交易开) 门客自动安排(false);
+            }
+
             // Counts down once per frame, not per second.
             if (提示倒计时 > 0) 提示倒计时--;
         }
@@ -416,6 +427,47 @@ namespace CybeRix
             foreach (GUIStyle s in 全样式) s.clipping = TextClipping.Overflow;
 
             样式已建 = true;
+        }
+
+        static readonly string[] 页名 = { "开局", "府邸", "商铺", "城市", "门客", "画面", "角色", "家族", "通用", "农场", "物品", "库存", "封地", "马匹", "赞助" };
+
+        void OnGUI()
+        {
+            建样式();
+            绘制建造框选();
+            绘制建筑标签();
+            if (!显示) return;
+            // Centred whenever no position is kept, e.g. at first show or after a size preset.
+            if (!窗口位置已设置) { 窗口位置 = new Rect((Screen.width - 菜单宽) / 2f, (Screen.height - 菜单高) / 2f, 菜单宽, 菜单高); 窗口位置已设置 = true; }
+            窗口位置 = new Rect(窗口位置.x, 窗口位置.y, 菜单宽, 菜单高);
+            禁止拖动区域.Clear();
+            GUI.color = new Color(0.09f, 0.08f, 0.07f, 菜单背景透明);
+            GUI.DrawTexture(窗口位置, Texture2D.whiteTexture);
+            GUI.color = Color.white;
+            float x = 窗口位置.x, y = 窗口位置.y;
+            for (int i = 0; i < 页名.Length; i++)
+                if (GUI.Button(new Rect(x + 12f, y + 16f + i * 44f, 150f, 38f), 页名[i], i == 当前页 ? 菜单项选中样式 : 菜单项样式)) 当前页 = i;
+            float 内x = x + 180f, 内y = y + 16f, 内宽 = 窗口位置.width - 196f, 内高 = 窗口位置.height - 32f;
+            switch (当前页)
+            {
+                case 页_开局: 绘制开局页(内x, 内y, 内宽, 内高); break;
+                case 页_府邸: 绘制府邸页(内x, 内y, 内宽, 内高); break;
+                case 页_商铺: 绘制商铺页(内x, 内y, 内宽, 内高); break;
+                case 页_城市: 绘制城市页(内x, 内y, 内宽, 内高); break;
+                case 页_门客: if (门客解除面板开) 绘制门客解除页(内x, 内y, 内宽, 内高); else 绘制门客页(内x, 内y, 内宽, 内高); break;
+                case 页_画面: 绘制画面页(内x, 内y, 内宽, 内高); break;
+                case 页_角色: 绘制角色页(内x, 内y, 内宽, 内高); break;
+                case 页_家族: 绘制家族页(内x, 内y, 内宽, 内高); break;
+                case 页_通用: 绘制通用页(内x, 内y, 内宽, 内高); break;
+                case 页_农场: 绘制农场页(内x, 内y, 内宽, 内高); break;
+                case 页_物品: 绘制物品页(内x, 内y, 内宽, 内高); break;
+                case 页_库存: 绘制库存页(内x, 内y, 内宽, 内高); break;
+                case 页_封地: 绘制封地页(内x, 内y, 内宽, 内高); break;
+                case 页_马匹: 绘制马匹页(内x, 内y, 内宽, 内高); break;
+                case 页_赞助: 绘制赞助页(内x, 内y, 内宽, 内高); break;
+            }
+            // After the drawing, so a press that an input, slider or list took never drags.
+            处理拖动();
         }
     }
 }
