@@ -705,9 +705,9 @@ namespace CybeRix
                 {
                     string[] 段 = 场景.Split('|');
                     int 编号;
-                    // The second '|' field of SceneID is used as the mansion index only when it is
-                    // in range.
-                    if (段.Length >= 2 && int.TryParse(段[1], out 编号) && 编号 >= 0 && 编号 < Mainload.Fudi_now.Count)
+                    // The second '|' field of a mansion SceneID ("M|n") is used as the mansion index
+                    // only when it is in range.
+                    if (段.Length >= 2 && 段[0] == "M" && int.TryParse(段[1], out 编号) && 编号 >= 0 && 编号 < Mainload.Fudi_now.Count)
                     {
                         府邸 = 编号;
                         状态 = "当前府邸：第 " + (编号 + 1) + " 座\u3000/\u3000游戏上限 10 座";
