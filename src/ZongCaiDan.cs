@@ -128,6 +128,7 @@ namespace CybeRix
 
         bool 已自检 = false;
         bool 世家已拉 = false, 族人已满 = false;
+        List<List<string>> 已填府邸;
 
         float 启动秒 = 0;
 
@@ -230,11 +231,11 @@ namespace CybeRix
             try { string 现 = Mainload.SceneID; if (!string.IsNullOrEmpty(现) && 现 != 上次场景ID) 上次场景ID = 现; } catch { }
             try
             {
-                // With no family loaded, both flags reset, so the next save that loads gets filled
-                // again.
+                // With no family loaded, or a new save loaded (a new Fudi_now list), both flags
+                // reset, so each save that loads gets filled once.
                 bool 有家族 = Mainload.Fudi_now != null && Mainload.Fudi_now.Count > 0;
-                if (!有家族) { 世家已拉 = false; 族人已满 = false; }
-                else
+                if (!有家族 || Mainload.Fudi_now != 已填府邸) { 世家已拉 = false; 族人已满 = false; 已填府邸 = Mainload.Fudi_now; }
+                if (有家族)
                 {
                     if (!世家已拉) { 世家已拉 = true; 拉满世家关系(false); }
                     if (!族人已满 && Mainload.Member_now != null && Mainload.Member_now.Count > 0)
