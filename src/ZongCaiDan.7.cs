@@ -79,7 +79,7 @@ namespace CybeRix
                 if (prefab == null) return;
                 GameObject go = UnityEngine.Object.Instantiate(prefab);
                 PerBuildScene pbs = go.GetComponent<PerBuildScene>();
-                if (pbs != null) { pbs.BuildBigClass = 类; pbs.PosiA = PA; pbs.PosiB = PB; }
+                if (pbs != null) { pbs.BuildBigClass = 类; pbs.buildClassID = nr[1]; pbs.PosiA = PA; pbs.PosiB = PB; }
                 // The child is named by its row index; 删建筑视觉, 挪建筑视觉 and the selection keys all
                 // find buildings by this name.
                 go.name = rr.ToString();

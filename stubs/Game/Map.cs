@@ -19,6 +19,14 @@ public class PerBackMapScene : MonoBehaviour
         foreach (string n in new[] { "BuildShow", "BuildShop", "BuildCity" }) new GameObject(n).transform.SetParent(transform, false);
     }
 
+    /// <summary>The game redraws the map once something raised Mainload.isUpdateScene.</summary>
+    void Update()
+    {
+        if (!Mainload.isUpdateScene) return;
+        Mainload.isUpdateScene = false;
+        GameScene.EnterScene(Mainload.SceneID);
+    }
+
     Transform Container(string cls) { return transform.Find(cls == "S" ? "BuildShop" : cls == "C" ? "BuildCity" : "BuildShow"); }
 
     /// <summary>One child per row of the classes the scene shows: "M|n" M, "S|n" S and C, "Z|…" Z and L, else its own class.</summary>
