@@ -439,7 +439,7 @@ namespace CybeRix
             绘制建筑标签();
             if (!显示) return;
             // Centred whenever no position is kept, e.g. at first show or after a size preset.
-            if (!窗口位置已设置) { 窗口位置 = new Rect((Screen.width - 菜单宽) / 2f, (Screen.height - 菜单高) / 2f, 菜单宽, 菜单高); 窗口位置已设置 = true; }
+            if (!窗口位置已设置) { 窗口位置.position = new Vector2((Screen.width - 菜单宽) / 2f, (Screen.height - 菜单高) / 2f); 窗口位置已设置 = true; }
             窗口位置 = new Rect(窗口位置.x, 窗口位置.y, 菜单宽, 菜单高);
             禁止拖动区域.Clear();
             GUI.color = new Color(0.09f, 0.08f, 0.07f, 菜单背景透明);

@@ -72,9 +72,8 @@ namespace UnityEngine
     /// <summary>IMGUI: controls react to Event.current; on Repaint they are recorded into Player.Drawn (on-screen rects).</summary>
     public static class GUI
     {
-        struct Group { public Rect screen, clip; public Vector2 offset, scroll, max; }
+        struct Group { public Rect clip; public Vector2 offset; }
         static readonly List<Group> s_groups = new List<Group>();
-        static readonly Dictionary<Rect, Vector2> s_wheel = new Dictionary<Rect, Vector2>();
         static readonly Rect s_all = new Rect(-1e9f, -1e9f, 2e9f, 2e9f);
         static GUISkin s_skin;
         internal static bool hasFocus, focusTaken, hasHot;
@@ -90,7 +89,7 @@ namespace UnityEngine
         internal static void BeginCall() => s_groups.Clear();
         internal static void Reset()
         {
-            s_groups.Clear(); s_wheel.Clear();
+            s_groups.Clear();
             hasFocus = focusTaken = hasHot = false;
             color = Color.white; enabled = true;
         }
@@ -180,31 +179,21 @@ namespace UnityEngine
             return value;
         }
 
-        /// <summary>Controls up to EndScrollView sit at position − scroll on screen and only get mouse events inside position. A ScrollWheel event inside scrolls by delta (applied from the next event on).</summary>
+        /// <summary>Controls up to EndScrollView sit at position − scroll on screen and only get mouse events inside position.</summary>
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
             Rect s = ToScreen(position);
-            if (s_wheel.TryGetValue(s, out Vector2 pending)) { scrollPosition = pending; s_wheel.Remove(s); }
             s_groups.Add(new Group
             {
-                screen = s, clip = Intersect(Clip, s), scroll = scrollPosition,
+                clip = Intersect(Clip, s),
                 offset = new Vector2(s.x - scrollPosition.x, s.y - scrollPosition.y),
-                max = new Vector2(Mathf.Max(0f, viewRect.width - position.width), Mathf.Max(0f, viewRect.height - position.height)),
             });
             return scrollPosition;
         }
 
         public static void EndScrollView()
         {
-            if (s_groups.Count == 0) return;
-            Group g = s_groups[s_groups.Count - 1];
-            s_groups.RemoveAt(s_groups.Count - 1);
-            Event e = Event.current;
-            if (e != null && e.type == EventType.ScrollWheel && g.clip.Contains(e.screenMouse))
-            {
-                s_wheel[g.screen] = new Vector2(Mathf.Clamp(g.scroll.x + e.delta.x, 0f, g.max.x), Mathf.Clamp(g.scroll.y + e.delta.y, 0f, g.max.y));
-                e.Use();
-            }
+            if (s_groups.Count > 0) s_groups.RemoveAt(s_groups.Count - 1);
         }
     }
 }

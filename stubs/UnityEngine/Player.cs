@@ -107,7 +107,7 @@ namespace UnityEngine
             Input.down.Clear();
         }
 
-        static bool IsMouse(EventType t) => t == EventType.MouseDown || t == EventType.MouseUp || t == EventType.MouseDrag || t == EventType.ScrollWheel;
+        static bool IsMouse(EventType t) => t == EventType.MouseDown || t == EventType.MouseUp || t == EventType.MouseDrag;
         static void SetMouse(Vector2 gui) => Input.mousePosition = new Vector3(gui.x, Screen.height - gui.y, 0f);
         static bool Ready(Behaviour b) => Object.Alive(b) && b.enabled && b.gameObject.activeInHierarchy;
 
@@ -142,23 +142,23 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine Run(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Run(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, method = method, startFrame = Time.frameCount };
+            var c = new Coroutine { owner = owner, startFrame = Time.frameCount };
             c.stack.Push(routine);
             Step(c);
             if (!c.done) s_routines.Add(c);
             return c;
         }
 
-        // Runs the coroutine until it waits: null (next frame), WaitForSeconds(Realtime), a Coroutine, or ends; an IEnumerator runs as a sub-coroutine.
+        // Runs the coroutine until it waits: null (next frame), WaitForSecondsRealtime, a Coroutine, or ends; an IEnumerator runs as a sub-coroutine.
         static void Step(Coroutine c)
         {
             while (true)
             {
                 if (!Object.Alive(c.owner) || !c.owner.gameObject.activeInHierarchy) { c.done = true; return; }
                 if (c.waitFor != null) { if (!c.waitFor.done) return; c.waitFor = null; }
-                if (c.timed) { if ((c.realtime ? Time.realtimeSinceStartup : Time.time) < c.until) return; c.timed = false; }
+                if (c.timed) { if (Time.realtimeSinceStartup < c.until) return; c.timed = false; }
                 IEnumerator top = c.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
@@ -171,19 +171,12 @@ namespace UnityEngine
                 }
                 switch (top.Current)
                 {
-                    case WaitForSecondsRealtime w: c.timed = c.realtime = true; c.until = Time.realtimeSinceStartup + w.waitTime; return;
-                    case WaitForSeconds w: c.timed = true; c.realtime = false; c.until = Time.time + w.seconds; return;
+                    case WaitForSecondsRealtime w: c.timed = true; c.until = Time.realtimeSinceStartup + w.waitTime; return;
                     case Coroutine k: c.waitFor = k; continue;
                     case IEnumerator sub: c.stack.Push(sub); continue;
                     default: return;
                 }
             }
-        }
-
-        internal static void StopRoutines(MonoBehaviour owner, string method)
-        {
-            foreach (Coroutine c in s_routines)
-                if (ReferenceEquals(c.owner, owner) && (method == null || c.method == method)) c.done = true;
         }
 
         internal static void DropInactiveRoutines()
@@ -208,11 +201,9 @@ namespace UnityEngine
 
         public static void Click(float x, float y, int button = 0, EventModifiers mods = EventModifiers.None)
         {
-            MouseDown(x, y, button, mods);
-            MouseUp(x, y, button, mods);
+            Queue(EventType.MouseDown, new Vector2(x, y), button, mods);
+            Queue(EventType.MouseUp, new Vector2(x, y), button, mods);
         }
-        public static void MouseDown(float x, float y, int button = 0, EventModifiers mods = EventModifiers.None) => Queue(EventType.MouseDown, new Vector2(x, y), button, mods);
-        public static void MouseUp(float x, float y, int button = 0, EventModifiers mods = EventModifiers.None) => Queue(EventType.MouseUp, new Vector2(x, y), button, mods);
         /// <summary>MouseDown at from, steps MouseDrag events along the line (with delta), MouseUp at to.</summary>
         public static void Drag(Vector2 from, Vector2 to, int button = 0, EventModifiers mods = EventModifiers.None, int steps = 4)
         {
@@ -224,8 +215,6 @@ namespace UnityEngine
         }
         /// <summary>Moves the pointer (next frame's Input.mousePosition and Repaint position); no event.</summary>
         public static void MoveMouse(float x, float y) => s_pointer = new Vector2(x, y);
-        /// <summary>Stand-in only: a ScrollWheel event at (x, y); scroll views under it scroll by dy pixels.</summary>
-        public static void Scroll(float x, float y, float dy) => Queue(EventType.ScrollWheel, new Vector2(x, y), 0, EventModifiers.None, new Vector2(0f, dy));
         /// <summary>One KeyDown event per char (character = c; '\b' has keyCode Backspace).</summary>
         public static void Type(string text)
         {

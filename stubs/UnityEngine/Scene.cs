@@ -160,12 +160,6 @@ namespace UnityEngine
             foreach (Component c in comps) if (c is T t) return t;
             return default;
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in comps) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -247,7 +241,6 @@ namespace UnityEngine
         public GameObject gameObject => m_go;
         public Transform transform => m_go?.transform;
         public T GetComponent<T>() => m_go.GetComponent<T>();
-        public T[] GetComponents<T>() => m_go.GetComponents<T>();
         public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
         public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
@@ -272,12 +265,9 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         /// <summary>Runs at once up to the first yield, then is stepped by Player.Frame.</summary>
-        public Coroutine StartCoroutine(IEnumerator routine) => routine == null ? null : Player.Run(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) =>
-            Lifecycle.Find(GetType(), methodName)?.Invoke(this, null) is IEnumerator e ? Player.Run(this, e, methodName) : null;
-        /// <summary>Stops the coroutines started by that method name (as Unity, not those started from an IEnumerator).</summary>
-        public void StopCoroutine(string methodName) => Player.StopRoutines(this, methodName);
-        public void StopAllCoroutines() => Player.StopRoutines(this, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => routine == null ? null : Player.Run(this, routine);
+        /// <summary>Stops the coroutines started by that method name; as in Unity, not those started from an IEnumerator, and nothing here starts one by name.</summary>
+        public void StopCoroutine(string methodName) { }
     }
 
     public class YieldInstruction { }
@@ -285,19 +275,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal int startFrame;
-        internal bool done, realtime, timed;
+        internal bool done, timed;
         internal float until;
         internal Coroutine waitFor;
         internal Coroutine() { }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     public class WaitForSecondsRealtime
