@@ -1,4 +1,4 @@
-// The start: does the host's part (the game loads a save and its scene, BepInEx loads the plug-in), then opens the menu once.
+// The start: does the host's part (BepInEx loads the plug-in as the game starts, then the player loads a save and its scene), then opens the menu once.
 using System;
 using BepInEx.Bootstrap;
 using UnityEngine;
@@ -7,9 +7,10 @@ static class Program
 {
     static int Main()
     {
+        Chainloader.LoadPlugins(typeof(CybeRix.ZongCaiDan).Assembly);
+        Player.Frame();
         Mainload.LoadData();
         GameScene.Build();
-        Chainloader.LoadPlugins(typeof(CybeRix.ZongCaiDan).Assembly);
         for (int i = 0; i < 3; i++) Player.Frame();
         Player.Press(KeyCode.Insert);
         Player.Frame();
