@@ -198,8 +198,10 @@ namespace CybeRix
                     catch (Exception e) { skip++; 日志.LogWarning("框选删除 " + kv.Key + " 行" + rr + " 失败：" + e.Message); }
                 }
             }
-            // Cleared because deletions have shifted the row numbers the remaining keys point to.
+            // Cleared because deletions have shifted the row numbers the remaining keys point to; the map
+            // is redrawn so each visual is named by its row again.
             框选选中.Clear();
+            if (ok > 0) Mainload.isUpdateScene = true;
             框选提示 = "已拆 " + ok + " 座" + (skip > 0 ? "，跳过 " + skip + " 座（有人居住/使用中）" : "") + "，退一半钱";
         }
 

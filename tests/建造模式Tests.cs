@@ -68,17 +68,28 @@ public class 建造模式Tests : 宿主
     }
 
     [Fact]
-    public void J25_删除选中_倒序删行_跳过有人住的_去掉画面()
+    public void J25_删除选中_倒序删行_跳过有人住的_重画后按新行号再删再挪()
     {
         开建造();
-        框住(EventModifiers.None, Enumerable.Range(0, 6).Select(i => 屏("M", i)).ToArray());
-        Assert.NotNull(Player.Find("删除选中(6)"));
-        Player.Press(KeyCode.Delete); 帧();
-        // 正房 101 is lived in, 藏书阁 106 holds books; rows go highest first, so the right four go.
-        Assert.Equal(new[] { "101", "106" }, 编号(Mainload.BuildInto_m));
-        Assert.Equal(new[] { "0", "5" }, 子(地图.Find("BuildShow")).Select(t => t.gameObject.name).ToArray());
-        Assert.Equal("500002500", Mainload.CGNum[0]);
-        Assert.True(画着("已拆 4 座，跳过 2 座（有人居住/使用中）"));
+        // A right drag lifts the map clear of the toolbar. 正房 101 (row 0) is lived in: kept.
+        Player.Drag(new Vector2(1000, 600), new Vector2(1000, 450), 1); 帧();
+        框住(EventModifiers.None, 屏("M", 1));
+        框住(EventModifiers.Shift, 屏("M", 4));
+        框住(EventModifiers.Shift, 屏("M", 0));
+        Player.Press(KeyCode.Delete); 帧(2);
+        Assert.Equal(new[] { "101", "103", "104", "106" }, 编号(Mainload.BuildInto_m));
+        Assert.Equal(new[] { "0", "1", "2", "3" }, 子(地图.Find("BuildShow")).Select(t => t.gameObject.name).ToArray());
+        Assert.Equal("500001600", Mainload.CGNum[0]);
+        Assert.True(画着("已拆 2 座，跳过 1 座（有人居住/使用中）"));
+        // Same session: the boxed 厢房 (now row 1) goes, then the boxed 库房 (now row 1) moves.
+        框住(EventModifiers.None, 屏("M", 1));
+        点("删除选中(1)"); 帧();
+        Assert.Equal(new[] { "101", "104", "106" }, 编号(Mainload.BuildInto_m));
+        框住(EventModifiers.None, 屏("M", 1));
+        Vector2 到 = 格(8, 14);
+        Player.Click(到.x, 到.y, 0, EventModifiers.Alt); 帧();
+        Assert.Equal("8|14", Mainload.BuildInto_m[1][5]);
+        Assert.True((屏("M", 1) - 到).sqrMagnitude < 1f);
 
         // Farm scene through the button: Z rows named by their row, not by the field.
         开建造("Z|1|0");
