@@ -435,7 +435,9 @@ namespace CybeRix
         void OnGUI()
         {
             建样式();
-            绘制建造框选();
+            // While the menu is shown, a mouse event on its window is the menu's alone, never the build tools'.
+            Event 事件 = Event.current;
+            if (!显示 || 事件 == null || !事件.isMouse || !窗口位置.Contains(事件.mousePosition)) 绘制建造框选();
             绘制建筑标签();
             if (!显示) return;
             // Centred whenever no position is kept, e.g. at first show or after a size preset.

@@ -285,6 +285,28 @@ public class 建造模式Tests : 宿主
     }
 
     [Fact]
+    public void 菜单开着时_窗口上的点按归菜单_不框选也不粘贴()
+    {
+        开建造();
+        框住(EventModifiers.None, 屏("M", 2));
+        Player.Press(KeyCode.C, EventModifiers.Control); 帧();
+        Player.Press(KeyCode.Insert); 帧();
+        点("城市");
+        Assert.True(画着("城市修改"), Player.Dump());
+        Player.Press(KeyCode.V, EventModifiers.Control); 帧();
+        Assert.True(画着("粘贴中…"));
+        Vector2 处 = Player.Find("家族").Rect.center;
+        点("家族");
+        Assert.True(画着("家族属性"));
+        Assert.Equal(6, Mainload.BuildInto_m.Count);
+        Assert.Equal("500000000", Mainload.CGNum[0]);
+        // Closed, the same click is on the ground and pastes.
+        Player.Press(KeyCode.Insert); 帧();
+        Player.Click(处.x, 处.y); 帧();
+        Assert.Equal(7, Mainload.BuildInto_m.Count);
+    }
+
+    [Fact]
     public void 门槛_左键6像素内算单击_右键10像素内算单击_Ctrl与粘贴中右键不退出()
     {
         开建造();
