@@ -82,7 +82,7 @@ namespace UnityEngine
             Input.down.UnionWith(s_pressed);
             s_pressed.Clear();
             Vector2 at = s_pointer;
-            foreach (Event q in s_queue) if (IsMouse(q.type)) { at = q.screenMouse; break; }
+            foreach (Event q in s_queue) if (q.isMouse) { at = q.screenMouse; break; }
             SetMouse(at);
 
             foreach (var t in Targets("Update")) if (Ready(t.Key)) Lifecycle.Invoke(t.Key, t.Value);
@@ -95,7 +95,7 @@ namespace UnityEngine
             foreach (Event e in events)
             {
                 EventType type = e.type;
-                if (IsMouse(type)) { s_pointer = e.screenMouse; SetMouse(s_pointer); }
+                if (e.isMouse) { s_pointer = e.screenMouse; SetMouse(s_pointer); }
                 GUI.focusTaken = false;
                 Deliver(e);
                 if (type == EventType.MouseDown && !GUI.focusTaken) GUI.hasFocus = false;
@@ -107,7 +107,6 @@ namespace UnityEngine
             Input.down.Clear();
         }
 
-        static bool IsMouse(EventType t) => t == EventType.MouseDown || t == EventType.MouseUp || t == EventType.MouseDrag;
         static void SetMouse(Vector2 gui) => Input.mousePosition = new Vector3(gui.x, Screen.height - gui.y, 0f);
         static bool Ready(Behaviour b) => Object.Alive(b) && b.enabled && b.gameObject.activeInHierarchy;
 
