@@ -45,6 +45,7 @@ namespace CybeRix
                     int 年龄; int.TryParse(门客[16], out 年龄);
                     // A missing or unparsable age parses to 0 and is skipped.
                     if (年龄 <= 0) continue;                              // 年轻
+                    if (门客[页_物品] != "0") continue;                 // 空闲（在城里打工/交易的不挑）
                     string[] 位置 = 门客[9].Split('|');                   // 0城市/1士兵/2学制
                     // A row with fewer than three segments counts as having no teacher role.
                     if (位置.Length >= 3 && 位置[2] != "null") continue;  // 这身份已有先生

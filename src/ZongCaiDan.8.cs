@@ -386,8 +386,9 @@ namespace CybeRix
                             if (FormulaData.GetCoinsNum() >= 花费)
                             {
                                 // Staff is set straight to the cap for this level, never partly
-                                // filled.
+                                // filled, and the cost is paid.
                                 商铺[3] = 上限.ToString();
+                                FormulaData.ChangeCoins(-(int)花费);
                                 招人数 += 缺;
                             }
                         }

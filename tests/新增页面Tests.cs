@@ -33,6 +33,13 @@ public class 新增页面Tests : 宿主
         点("应用");
         Assert.Contains("营收费率百分比 = 250", 配置文件);
         Assert.True(画着("当前 ×2.5"));
+        // Filling staff pays missing staff × wage: shop 501 lacks 4 at 20, shop 502 lacks 11 at 30.
+        点(" 自动升满商铺（钱够才升）");
+        long 前钱 = FormulaData.GetCoinsNum();
+        点("立即执行一次");
+        Assert.Equal(new[] { "6", "15" }, new[] { Mainload.BuildInto_s[0][3], Mainload.BuildInto_s[1][3] });
+        Assert.Equal(前钱 - 410, FormulaData.GetCoinsNum());
+        点(" 自动升满商铺（钱够才升）");
         点(" 自动招满仆人");
         Assert.Contains("自动招满仆人 = False", 配置文件);
 
@@ -124,18 +131,19 @@ public class 新增页面Tests : 宿主
         Assert.Equal(new[] { "0|null|1005", "1" }, new[] { 王生[9], 王生[10] });
         Assert.NotEqual("null", Mainload.Member_now[4][4].Split('|')[0]);
 
-        // No young retainer of skill 工: one is made and becomes the teacher.
+        // The only young retainer of skill 卜 works in a city: he is left there, and one is made.
         Mainload.LoadData();
         帧();
         打开页("府邸");
-        点("工");
+        点("卜");
         Player.Press(KeyCode.Escape); 帧();
         int 原数 = Mainload.MenKe_Now.Count;
         GameScene.Canvas.Find("Event_1_PanelA").gameObject.SetActive(true);
         帧(3);
         Assert.Equal(原数 + 1, Mainload.MenKe_Now.Count);
         List<string> 新 = Mainload.MenKe_Now.Last();
-        Assert.Equal(new[] { "6", "0|null|1005", "1" }, new[] { 新[2].Split('|')[6], 新[9], 新[10] });
-        Assert.True(日志有("已自动生成一名：工"));
+        Assert.Equal(new[] { "4", "0|null|1005", "1" }, new[] { 新[2].Split('|')[6], 新[9], 新[10] });
+        Assert.Equal(new[] { "2|null|null", "17" }, new[] { Mainload.MenKe_Now[2][9], Mainload.MenKe_Now[2][10] });
+        Assert.True(日志有("已自动生成一名：卜"));
     }
 }
