@@ -231,10 +231,10 @@ namespace CybeRix
             try { string 现 = Mainload.SceneID; if (!string.IsNullOrEmpty(现) && 现 != 上次场景ID) 上次场景ID = 现; } catch { }
             try
             {
-                // With no family loaded, or a new save loaded (a new Fudi_now list), both flags
-                // reset, so each save that loads gets filled once.
+                // With no family loaded, or a new save loaded (a new Fudi_now list), the flags
+                // reset, so each save that loads gets filled (and equipped below) once.
                 bool 有家族 = Mainload.Fudi_now != null && Mainload.Fudi_now.Count > 0;
-                if (!有家族 || Mainload.Fudi_now != 已填府邸) { 世家已拉 = false; 族人已满 = false; 已填府邸 = Mainload.Fudi_now; }
+                if (!有家族 || Mainload.Fudi_now != 已填府邸) { 世家已拉 = false; 族人已满 = false; 开局自动已做 = false; 已填府邸 = Mainload.Fudi_now; }
                 if (有家族)
                 {
                     if (!世家已拉) { 世家已拉 = true; 拉满世家关系(false); }
@@ -296,8 +296,8 @@ namespace CybeRix
             catch { }
             try
             {
-                // Runs once, 8 s after start. The flag is not cleared here when a save loads.
-                if (!开局自动已做 && 启动秒 > 8f)
+                // Runs once for each loaded save with members, and not before 8 s after start.
+                if (!开局自动已做 && 启动秒 > 8f && 族人已满)
                 {
                     开局自动已做 = true;
                     if (成人自动装备) 自动给成年人穿装备();

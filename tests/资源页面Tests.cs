@@ -272,6 +272,18 @@ public class 资源页面Tests : 宿主
     }
 
     [Fact]
+    public void J22_标题界面过了8秒才读档_读进的家族照样穿装备配马()
+    {
+        Mainload.Fudi_now = new List<List<string>>();
+        Mainload.Member_now = new List<List<string>>();
+        秒(9f);
+        Mainload.LoadData();
+        帧();
+        Assert.Equal("1|3|5", Mainload.Member_now[0][29]);
+        Assert.Equal("1003", Mainload.Horse_Have[1][6]);
+    }
+
+    [Fact]
     public void J22_关掉进档自动装备_只配马()
     {
         打开页("角色");
