@@ -611,8 +611,9 @@ namespace CybeRix
         {
             try
             {
-                // Index 0 or below clears 页_赞助 to "0|0", the same value 爵位名 shows as "无".
-                if (j <= 0) { 行[页_赞助] = "0|0"; 提示文字 = "爵位：无"; return; }          // -- 无 → 摘掉
+                // Index 0 or below frees the recorded fief and clears 页_赞助 to "0|0", the same value
+                // 爵位名 shows as "无".
+                if (j <= 0) { try { int 旧 = int.Parse(行[页_赞助].Split('|')[1]); if (旧 > 0) Mainload.Fengdi_now[旧][0] = "0"; } catch { } 行[页_赞助] = "0|0"; 提示文字 = "爵位：无"; return; }          // -- 无 → 摘掉
                 int i = 优先封地;                                                              // 角色自己那块
                 if (i <= 0) { try { int.TryParse(行[页_赞助].Split('|')[1], out i); } catch { } } // 或者已记录的
                 if (i <= 0)                                                                    // 还没有 → 挑一块空的

@@ -335,8 +335,12 @@ public class 菜单页面Tests : 宿主
         点("汴梁·开封 ▼"); 点("金陵·江宁（已封给张敬）");
         Assert.True(画着("这块封地已经封给 张敬 了（一个郡只能一个封地）"));
         Assert.Equal("3|3", 李婉[14]);
+        // Taking the title off frees its fief, so the next title takes the same one.
         点("开封伯 ▼"); 点("无");
         Assert.Equal("0|0", 李婉[14]);
+        Assert.Equal("0", Mainload.Fengdi_now[3][0]);
+        点("无 ▼", 1); 点("封地伯");
+        Assert.Equal("3|3", 李婉[14]);
     }
 
     [Fact]
