@@ -388,7 +388,7 @@ namespace CybeRix
                 // keep their copied offsets. Copied (10,20) and (12,25) pasted at (40,40) become
                 // (40,40) and (42,45).
                 int cA = int.Parse(cb[0][2]), cB = int.Parse(cb[0][3]);
-                int ok = 0, fail = 0;
+                int ok = 0, fail = 0; long 退J = 0, 退B = 0;
                 foreach (string[] d in cb)
                 {
                     try
@@ -401,9 +401,12 @@ namespace CybeRix
                         else FormulaData.AddBuildNew(d[0], sceneIndex, d[1], posi, 0, d[4], true, qArg);
                         添加建筑视觉(d[0]); ok++;
                     }
-                    catch (Exception e) { fail++; 日志.LogWarning("框选粘贴失败：" + e.Message); }
+                    catch (Exception e) { fail++; try { string[] 价 = Mainload.AllBuilddata[int.Parse(d[1])][1].Split('|'); 退J += long.Parse(价[0]); if (价.Length > 1) 退B += long.Parse(价[1]); } catch { } 日志.LogWarning("框选粘贴失败：" + e.Message); }
                 }
-                框选提示 = "已粘贴 " + ok + " 座，扣了 " + 大数显示(needJ) + " 钱" + (fail > 0 ? "，失败 " + fail : "") + "。空格或 Esc 结束粘贴";
+                // A building that failed to go down is refunded its price.
+                if (退J > 0) 写金钱(读金钱() + 退J);
+                if (退B > 0) 写元宝(读元宝() + 退B);
+                框选提示 = "已粘贴 " + ok + " 座，扣了 " + 大数显示(needJ - 退J) + " 钱" + (fail > 0 ? "，失败 " + fail : "") + "。空格或 Esc 结束粘贴";
             }
             catch (Exception e) { 框选提示 = "粘贴出错：" + e.Message; 日志.LogWarning("框选粘贴出错：" + e); }
         }

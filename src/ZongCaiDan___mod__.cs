@@ -202,9 +202,10 @@ namespace CybeRix
                 try
                 {
                     String[] jsonParts = Mainload.AllPropdata[bestId][2].Split(new char[] { '|' });
-                    // This needs at least eight '|' fields in the item record. A shorter record
-                    // throws, the catch below swallows it, and the slot stays "null" with stock
-                    // unchanged.
+                    // This needs at least eight '|' fields in the item record, the last four numeric.
+                    // Any other record throws here, before anything is added, the catch below
+                    // swallows it, and the slot stays "null" with stock unchanged.
+                    for (int k = 4; k < 8; k++) int.Parse(jsonParts[k]);
                     p[7] = FormulaData.YiBaiNumChange(p[7], jsonParts[0], true);
                     p[8] = FormulaData.YiBaiNumChange(p[8], jsonParts[1], true);
                     p[9] = FormulaData.YiBaiNumChange(p[9], jsonParts[2], true);
@@ -616,7 +617,7 @@ namespace CybeRix
                                     }
                                 }
                             }
-                            fenpuDone += 补;
+                            fenpuDone += Mathf.Max(0, 补);
                         }
                     }
                 }
