@@ -350,6 +350,12 @@ namespace CybeRix
             if (cur == "S") return 类 == "S" || 类 == "C"; // 商铺商业街里能摆商铺/城市
             return 类 == cur;
         }
+        // Price column 1 is "coins|ingots"; "1200|5" adds 1200 coins and 5 ingots. A part that
+        // doesn't parse throws, so it and any part after it add nothing.
+        static void 加建造价(string 建筑ID, ref long 钱, ref long 元宝)
+        {
+            string[] 价 = Mainload.AllBuilddata[int.Parse(建筑ID)][1].Split('|'); 钱 += long.Parse(价[0]); if (价.Length > 1) 元宝 += long.Parse(价[1]);
+        }
         int 可粘贴数量()
         {
             int n = 0;
@@ -368,9 +374,7 @@ namespace CybeRix
             if (cb.Count == 0) { 框选提示 = "剪贴板里没有当前场景能放的建筑（府邸建筑只能放府邸，商铺/城市建筑放城市街道）"; 粘贴待定 = false; return; }
             // 全部放下所需建造价（按当前场景实际会加进去的那批算）
             long needJ = 0, needB = 0;
-            // Price column 1 is "coins|ingots"; "1200|5" adds 1200 coins and 5 ingots. An entry
-            // that fails to parse adds nothing.
-            foreach (string[] t in cb) { try { string[] 价 = Mainload.AllBuilddata[int.Parse(t[1])][1].Split('|'); needJ += long.Parse(价[0]); if (价.Length > 1) needB += long.Parse(价[1]); } catch { } }
+            foreach (string[] t in cb) { try { 加建造价(t[1], ref needJ, ref needB); } catch { } }
             long j = 读金钱(), b = 读元宝();
             // The whole batch is charged up front, before anything is placed.
             if (j < needJ || b < needB) { 框选提示 = "钱不够：这次粘贴要 " + 大数显示(needJ) + " 钱" + (needB > 0 ? " + " + 大数显示(needB) + " 元宝" : "") + "，你现在只有 " + 大数显示(j) + " 钱" + (needB > 0 ? " / " + 大数显示(b) + " 元宝" : ""); return; }
@@ -401,7 +405,7 @@ namespace CybeRix
                         else FormulaData.AddBuildNew(d[0], sceneIndex, d[1], posi, 0, d[4], true, qArg);
                         添加建筑视觉(d[0]); ok++;
                     }
-                    catch (Exception e) { fail++; try { string[] 价 = Mainload.AllBuilddata[int.Parse(d[1])][1].Split('|'); 退J += long.Parse(价[0]); if (价.Length > 1) 退B += long.Parse(价[1]); } catch { } 日志.LogWarning("框选粘贴失败：" + e.Message); }
+                    catch (Exception e) { fail++; try { 加建造价(d[1], ref 退J, ref 退B); } catch { } 日志.LogWarning("框选粘贴失败：" + e.Message); }
                 }
                 // A building that failed to go down is refunded its price.
                 if (退J > 0) 写金钱(读金钱() + 退J);
