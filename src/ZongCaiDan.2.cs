@@ -45,7 +45,7 @@ namespace CybeRix
                     int 年龄; int.TryParse(门客[16], out 年龄);
                     // A missing or unparsable age parses to 0 and is skipped.
                     if (年龄 <= 0) continue;                              // 年轻
-                    if (门客[页_物品] != "0") continue;                 // 空闲（在城里打工/交易的不挑）
+                    if (门客[10] != "0") continue;                 // 空闲（在城里打工/交易的不挑）
                     string[] 位置 = 门客[9].Split('|');                   // 0城市/1士兵/2学制
                     // A row with fewer than three segments counts as having no teacher role.
                     if (位置.Length >= 3 && 位置[2] != "null") continue;  // 这身份已有先生
@@ -68,7 +68,7 @@ namespace CybeRix
                 // segment. This is what step ① scans for, so later calls for the same member
                 // return early.
                 先生行[9] = 位置0[0] + "|" + 位置0[1] + "|" + 目标ID;// 岗位：这是<主人>的先生
-                先生行[页_物品] = "1";                                // 先生
+                先生行[10] = "1";                                // 先生
                 日志?.LogDebug("自动安排先生：" + 技能名[培养偏好] + "（门客 " + 挑中 + "）");
             }
             catch (Exception 异常) { 日志?.LogWarning("自动安排先生失败：" + 异常.Message); }
@@ -129,9 +129,9 @@ namespace CybeRix
                     List<string> 门客 = Mainload.MenKe_Now[k];
                     if (门客 == null || 门客.Count < 17) continue;
                     if (门客工作排除.Contains(门客[0])) continue;
-                    // Only idle retainers (页_物品 "0") are assigned. A teacher set by 自动选先生 has "1",
+                    // Only idle retainers (state 10 "0") are assigned. A teacher set by 自动选先生 has "1",
                     // so it is never taken.
-                    if (门客[页_物品] != "0") continue;                 // 空闲
+                    if (门客[10] != "0") continue;                 // 空闲
                     string[] 身份 = 门客[9].Split('|');
                     // A row with fewer than three segments is not skipped here.
                     if (身份.Length >= 3 && (身份[1] != "null" || 身份[2] != "null")) continue;
@@ -156,8 +156,8 @@ namespace CybeRix
                     // Field 9 segment 0 records the city, and 解除门客工作 reads it to subtract from the
                     // same city. Soldier and teacher segments stay "null".
                     门客[9] = 城.ToString() + "|null|null";              // 只按城占坑，士兵/先生继续是 null
-                    门客[页_物品] = 选中;
-                    门客[页_封地] = "1";                                // 门客工作状态
+                    门客[10] = 选中;
+                    门客[12] = "1";                                // 门客工作状态
                     安排数++;
                 }
 
@@ -178,7 +178,7 @@ namespace CybeRix
                 if (索引 < 0 || 索引 >= Mainload.MenKe_Now.Count) return false;
                 List<string> 行 = Mainload.MenKe_Now[索引];
                 if (行 == null || 行.Count < 17) return false;
-                string 物品 = 行[页_物品];
+                string 物品 = 行[10];
                 if (物品 != "17" && 物品 != "18" && 物品 != "19" && 物品 != "20") return false;
 
                 int 城; string[] 位置 = 行[9].Split('|');
@@ -197,8 +197,8 @@ namespace CybeRix
                 Mainload.CityData_now[城][0][16] = string.Join("|", 城加成);
 
                 行[9] = "0|null|null";
-                行[页_物品] = "0";                   // 物品=0，不是工作
-                行[页_封地] = "1";
+                行[10] = "0";                   // 物品=0，不是工作
+                行[12] = "1";
                 // A released retainer is excluded from 门客自动安排 until it is called with 清排除 true.
                 门客工作排除.Add(行[0]);
                 return true;
@@ -254,7 +254,7 @@ namespace CybeRix
                     string[] 段 = 表[n][2].Split('|');
                     int 技, 赋; int.TryParse(段[6], out 技); int.TryParse(段[2], out 赋);
                     行文 = 段[0] + "　" + (段[4] == "1" ? "男" : "女") + "　" + (技 > 0 && 技 < 技能名.Length ? 技能名[技] : "?") + "　天赋 " + (赋 >= 0 && 赋 < 天赋名.Length ? 天赋名[赋] : "?")
-                        + "　" + 表[n][3] + " 岁　经商 " + 表[n][4] + " 乡务 " + 表[n][5] + " 管家 " + 表[n][6] + (表[n][页_物品] == "0" ? "　空闲" : "");
+                        + "　" + 表[n][3] + " 岁　经商 " + 表[n][4] + " 乡务 " + 表[n][5] + " 管家 " + 表[n][6] + (表[n][10] == "0" ? "　空闲" : "");
                 }
                 catch { }
                 GUI.Label(new Rect(4, n * 28 + 2, w - 30, 26), 行文, 正文样式);
@@ -311,7 +311,7 @@ namespace CybeRix
                 {
                     List<string> 门客 = Mainload.MenKe_Now[i];
                     if (门客 == null || 门客.Count < 17) continue;
-                    string 物品ID = 门客[页_物品];
+                    string 物品ID = 门客[10];
                     if (物品ID == "17" || 物品ID == "18" || 物品ID == "19" || 物品ID == "20") 工作中.Add(i);
                 }
             }
@@ -350,9 +350,9 @@ namespace CybeRix
                 try
                 {
                     名字 = 行[2].Split('|')[0];
-                    // The 页_物品 value indexes the state text. On any failure the catch leaves the
+                    // The state in field 10 indexes the state text. On any failure the catch leaves the
                     // labels empty.
-                    工作 = AllText.Text_AllMemberState[int.Parse(行[页_物品])][语言];
+                    工作 = AllText.Text_AllMemberState[int.Parse(行[10])][语言];
                     int 城下; if (int.TryParse(行[9].Split('|')[0], out 城下)) 城 = AllText.Text_City[城下][语言].Split('~')[0];
                 }
                 catch { }
@@ -418,7 +418,7 @@ namespace CybeRix
                 角色输入缓存 = 角色目标;
                 for (int i = 0; i < 角色数值列.Length; i++) { string v = "0"; try { v = 行[角色数值列[i]]; } catch { } 角色数值输入[i] = v; }
                 try { 幸运输入 = 行[4].Split('|')[7]; } catch { 幸运输入 = "0"; }
-                try { int.TryParse(行[页_赞助].Split('|')[1], out 爵位选封地); } catch { 爵位选封地 = 0; }
+                try { int.TryParse(行[14].Split('|')[1], out 爵位选封地); } catch { 爵位选封地 = 0; }
                 // 天赋/技能：读当前值，读不到写 0
                 try { 天赋值输入 = 行[4].Split('|')[3]; } catch { 天赋值输入 = "0"; }
                 try { 技能等级输入 = 行[33]; } catch { 技能等级输入 = "0"; }
@@ -434,7 +434,7 @@ namespace CybeRix
                 string 当前 = "0"; try { 当前 = 行[角色数值列[i]]; } catch { }
                 GUI.Label(new Rect(x, 录顶 + 4, 64, 26), 角色数值名[i], 正文样式);
                 GUI.Label(new Rect(x + 66, 录顶 + 4, 130, 26), "当前：" + 当前, 正文样式);
-                角色数值输入[i] = 画输入框(new Rect(x + 200, 录顶, 90, 28), 角色数值输入[i], 页_封地);
+                角色数值输入[i] = 画输入框(new Rect(x + 200, 录顶, 90, 28), 角色数值输入[i], 12);
 
                 if (GUI.Button(new Rect(x + 294, 录顶, 54, 28), "设置", 小按钮样式))
                 {
@@ -549,7 +549,7 @@ namespace CybeRix
         {
             try
             {
-                int k = int.Parse(行[页_马匹]);
+                int k = int.Parse(行[13]);
                 if (k < 0 || k >= AllText.Text_All_GongMing.Count) return "无";
                 return AllText.Text_All_GongMing[k][Mainload.SetData[4]];
             }
@@ -561,11 +561,11 @@ namespace CybeRix
             try
             {
                 int n = AllText.Text_All_GongMing.Count;
-                int k = int.Parse(行[页_马匹]) + 步;
+                int k = int.Parse(行[13]) + 步;
                 // Wraps over -1..n-1. With n=5, 4+1 becomes -1 and -1-1 becomes 4.
                 if (k < -1) k = n - 1;      // 再往前就回到最后一个
                 if (k >= n) k = -1;         // 再往后就回到"无"
-                行[页_马匹] = k.ToString();
+                行[13] = k.ToString();
                 提示文字 = "功名：" + 功名名(行);
                 提示倒计时 = 240;
             }
@@ -577,8 +577,8 @@ namespace CybeRix
         {
             try
             {
-                string[] 包 = 行[页_赞助].Split('|');
-                // 页_赞助 holds "title|fief". "0|0" means none.
+                string[] 包 = 行[14].Split('|');
+                // Field 14 holds "title|fief". "0|0" means none.
                 int 位 = int.Parse(包[0]); int 地 = int.Parse(包[1]);
                 if (位 == 0 && 地 == 0) return "无";
                 return AllText.Text_AllJueWei[位][Mainload.SetData[4]].Replace("@", AllText.Text_AllFengdi[地][Mainload.SetData[4]]);
@@ -602,8 +602,8 @@ namespace CybeRix
             catch { }
         }
 
-        private static int 功名当前值(List<string> 行) { int v; return int.TryParse(行[页_马匹], out v) ? v : -1; }
-        private static int 爵位当前值(List<string> 行) { try { return int.Parse(行[页_赞助].Split('|')[0]); } catch { return 0; } }
+        private static int 功名当前值(List<string> 行) { int v; return int.TryParse(行[13], out v) ? v : -1; }
+        private static int 爵位当前值(List<string> 行) { try { return int.Parse(行[14].Split('|')[0]); } catch { return 0; } }
 
         // 爵位（只给爵位本身）：位=爵名下标，地=角色自己那块封地（-1 沿用）
         // 优先用角色自己那块的封地号；没有（或是-1）就沿用已记录的；还没有才去找一块空封地
@@ -611,11 +611,11 @@ namespace CybeRix
         {
             try
             {
-                // Index 0 or below frees the recorded fief and clears 页_赞助 to "0|0", the same value
+                // Index 0 or below frees the recorded fief and clears field 14 to "0|0", the same value
                 // 爵位名 shows as "无".
-                if (j <= 0) { try { int 旧 = int.Parse(行[页_赞助].Split('|')[1]); if (旧 > 0) Mainload.Fengdi_now[旧][0] = "0"; } catch { } 行[页_赞助] = "0|0"; 提示文字 = "爵位：无"; return; }          // -- 无 → 摘掉
+                if (j <= 0) { try { int 旧 = int.Parse(行[14].Split('|')[1]); if (旧 > 0) Mainload.Fengdi_now[旧][0] = "0"; } catch { } 行[14] = "0|0"; 提示文字 = "爵位：无"; return; }          // -- 无 → 摘掉
                 int i = 优先封地;                                                              // 角色自己那块
-                if (i <= 0) { try { int.TryParse(行[页_赞助].Split('|')[1], out i); } catch { } } // 或者已记录的
+                if (i <= 0) { try { int.TryParse(行[14].Split('|')[1], out i); } catch { } } // 或者已记录的
                 if (i <= 0)                                                                    // 还没有 → 挑一块空的
                 {
                     int i空 = -1;
@@ -626,12 +626,12 @@ namespace CybeRix
                     try { Mainload.Fengdi_now[i空][0] = "1"; } catch { }
                     i = i空;
                 }
-                行[页_赞助] = j + "|" + i;                                                    // 爵位 = j（满不满级都给）
-                // Maps title index to the level written into 页_封地: 4→1, 3→4, 2→5, 1→6. Any other
+                行[14] = j + "|" + i;                                                    // 爵位 = j（满不满级都给）
+                // Maps title index to the level written into the look, field 12: 4→1, 3→4, 2→5, 1→6. Any other
                 // index gets level 0 and the "0@0@0@-1@-1|0" form. For example, j=3 writes
                 // "5@4@0@-1@-1|0".
                 try { int 级 = 0; if (j == 4) 级 = 1; else if (j == 3) 级 = 4; else if (j == 2) 级 = 5; else if (j == 1) 级 = 6;
-                       行[页_封地] = 级 > 0 ? "5@" + 级 + "@0@-1@-1|0" : "0@0@0@-1@-1|0"; } catch { }
+                       行[12] = 级 > 0 ? "5@" + 级 + "@0@-1@-1|0" : "0@0@0@-1@-1|0"; } catch { }
                 提示文字 = "爵位：" + 爵位名(行);
             }
             catch { }
@@ -689,7 +689,7 @@ namespace CybeRix
             // 功名当前值 returns -1 on a parse failure, so "无" is highlighted.
             if (画下拉(x, y, 220, 选项, 功名当前值(行), ref 功名下滚, out 选中))
             {
-                行[页_马匹] = 选中.ToString(); 功名下拉开 = false;
+                行[13] = 选中.ToString(); 功名下拉开 = false;
                 提示文字 = "功名：" + 功名名(行); 提示倒计时 = 240;
             }
         }

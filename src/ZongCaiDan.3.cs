@@ -18,7 +18,7 @@ namespace CybeRix
             int 封地 = 爵位选封地;
             // With no fief chosen in the menu, the fief is read from the second "|" segment of the
             // member's own rank field.
-            if (封地 <= 0) { try { int.TryParse(行[页_赞助].Split('|')[1], out 封地); } catch { } }
+            if (封地 <= 0) { try { int.TryParse(行[14].Split('|')[1], out 封地); } catch { } }
             // Rank titles carry "@" where the fief name goes. Without a fief, the generic word
             // stands in.
             string 封地名 = 封地 > 0 ? AllText.Text_AllFengdi[封地][Mainload.SetData[4]] : "封地";
@@ -60,7 +60,7 @@ namespace CybeRix
         private string 所选封地名(List<string> 行)
         {
             int 封地 = 爵位选封地;
-            if (封地 <= 0) { try { int.TryParse(行[页_赞助].Split('|')[1], out 封地); } catch { } }
+            if (封地 <= 0) { try { int.TryParse(行[14].Split('|')[1], out 封地); } catch { } }
             if (封地 <= 0) return "（未选封地）";
             return 封地全名(封地);
         }
@@ -122,7 +122,7 @@ namespace CybeRix
                     var m = Mainload.Member_now[i];
                     if (m == null || m.Count < 15) continue;
                     if (m[0] == 排除ID) continue;
-                    var 爵 = m[页_赞助].Split('|');
+                    var 爵 = m[14].Split('|');
                     // Only members with rank above 0 hold a fief. A fief number left on a rank-0
                     // member is ignored.
                     if (爵.Length > 1 && int.TryParse(爵[0], out int 爵位) && 爵位 > 0)
@@ -147,7 +147,7 @@ namespace CybeRix
         {
             try
             {
-                string[] G = 行[页_封地].Split('|')[0].Split('@');
+                string[] G = 行[12].Split('|')[0].Split('@');
                 // Only a look of type "5" counts as a robe. Any other look reads as 0, which is
                 // casual dress.
                 if (G.Length > 1 && G[0] == "5" && int.TryParse(G[1], out int v)) return v;
@@ -168,7 +168,7 @@ namespace CybeRix
             int 选中;
             if (画下拉(x, y, 240f, 选项, 官服值(行), ref 官服下滚, out 选中))
             {
-                行[页_封地] = 选中 > 0 ? ("5@" + 选中 + "@0@-1@-1|0") : ("0@0@0@-1@-1|0");
+                行[12] = 选中 > 0 ? ("5@" + 选中 + "@0@-1@-1|0") : ("0@0@0@-1@-1|0");
                 关全部下拉(); 提示文字 = "形象：" + 官服名(行); 提示倒计时 = 240;
             }
         }
@@ -402,12 +402,11 @@ namespace CybeRix
         {
             try
             {
-                // Fields 7 through 页_物品, inclusive.
-                for (int i = 7; i <= 页_物品; i++) 行[i] = "100";
+                for (int i = 7; i <= 10; i++) 行[i] = "100";
                 行[27] = "100";
                 行[20] = "100";
                 行[21] = "100";
-                行[页_库存] = "100";
+                行[11] = "100";
                 行[16] = "9999";
                 行[30] = "20";
                 写资料串(行, 7, "100");

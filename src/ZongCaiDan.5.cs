@@ -91,7 +91,7 @@ namespace CybeRix
             {
                 GUI.Label(new Rect(x, 行y + 6f, 90f, 30f), 字段名[i], 正文样式);
                 GUI.Label(new Rect(x + 94f, 行y + 6f, 150f, 30f), "当前：" + 读农场(农庄行, 农场列[i]), 正文样式);
-                农场输入[i] = 画输入框(new Rect(x + 250f, 行y, 150f, 30f), 农场输入[i], 页_封地);
+                农场输入[i] = 画输入框(new Rect(x + 250f, 行y, 150f, 30f), 农场输入[i], 12);
                 if (GUI.Button(new Rect(x + 406f, 行y, 70f, 30f), "设置", 小按钮样式))
                 {
                     // The input is clamped to 0 … 999999 before writing, and a non-number goes
@@ -291,11 +291,11 @@ namespace CybeRix
                 if (精 != null) { 物品图标[物品ID] = 精; return true; }
                 if (贴 != null) { 物品贴图[物品ID] = 贴; return true; }
                 物品图标[物品ID] = null;  // 记下没有，免得一帧反复读盘
-                if (物品图标.Count <= 页_物品) 日志?.LogWarning("物品图标没取到：AllProp/" + 物品ID);
+                if (物品图标.Count <= 10) 日志?.LogWarning("物品图标没取到：AllProp/" + 物品ID);
             }
             catch (Exception e)
             {
-                if (物品图标.Count <= 页_物品) 日志?.LogWarning("物品图标异常：" + e.Message);
+                if (物品图标.Count <= 10) 日志?.LogWarning("物品图标异常：" + e.Message);
             }
             return false;
         }
@@ -330,7 +330,7 @@ namespace CybeRix
             确保物品名表();
             // 搜索 + 数量
             GUI.Label(new Rect(x, y + 46f, 46f, 30f), "搜索", 正文样式);
-            物品搜索 = 画输入框(new Rect(x + 46f, y + 44f, 150f, 30f), 物品搜索, 页_封地);
+            物品搜索 = 画输入框(new Rect(x + 46f, y + 44f, 150f, 30f), 物品搜索, 12);
             GUI.Label(new Rect(x + 208f, y + 46f, 40f, 30f), "数量", 正文样式);
             物品数量输入 = 画输入框(new Rect(x + 248f, y + 44f, 70f, 30f), 物品数量输入, 9);
             // An empty, invalid, zero or negative quantity falls back to 1.
@@ -538,7 +538,7 @@ namespace CybeRix
             try { int.TryParse(Mainload.FamilyData[6], out 容量); } catch { }
             GUI.Label(new Rect(x, y + 44f, w, 26f), "现有 " + 已养 + " 匹，还能养 " + 容量 + " 匹（不够就点容量 +100）", 正文样式);
             if (GUI.Button(new Rect(x, y + 76f, 180f, 32f), "随机加一匹", 按钮样式)) 添加马(-1);
-            if (GUI.Button(new Rect(x + 190f, y + 76f, 180f, 32f), "随机加 10 匹", 按钮样式)) { for (int 次 = 0; 次 < 页_物品; 次++) 添加马(-1); }
+            if (GUI.Button(new Rect(x + 190f, y + 76f, 180f, 32f), "随机加 10 匹", 按钮样式)) { for (int 次 = 0; 次 < 10; 次++) 添加马(-1); }
             if (GUI.Button(new Rect(x + 380f, y + 76f, 120f, 32f), "容量 +100", 小按钮样式))
             {
                 // A stored value that fails int.Parse throws, and the button then does nothing.

@@ -82,7 +82,7 @@ namespace CybeRix
                 int 计 = 0;
                 // Walks fiefs 1 to 12 in order. Returns 0 when no fief's total passes the index or
                 // when the text lookup throws.
-                for (int f = 1; f <= 页_封地; f++)
+                for (int f = 1; f <= 12; f++)
                 {
                     // Counts the '|'-separated entries after the first '~' in this fief's city
                     // text and adds them to a running total, so each fief covers a block of city
@@ -288,8 +288,7 @@ namespace CybeRix
                         if (锁[0] >= 0 && info[6] != 锁[0].ToString()) info[6] = 锁[0].ToString();
                         if (锁[1] >= 0 && info[30] != 锁[1].ToString()) info[30] = 锁[1].ToString();
                         if (锁[2] >= 0 && info[21] != 锁[2].ToString()) info[21] = 锁[2].ToString();
-                        // Uses index 11, the value of 页_库存.
-                        if (锁[3] >= 0 && info[页_库存] != 锁[3].ToString()) info[页_库存] = 锁[3].ToString();
+                        if (锁[3] >= 0 && info[11] != 锁[3].ToString()) info[11] = 锁[3].ToString();
                     }
                 }
             }
@@ -400,8 +399,7 @@ namespace CybeRix
             菜单项样式.font = 中文字体;
             菜单项样式.fontSize = 18;
             菜单项样式.alignment = TextAnchor.MiddleLeft;
-            // Left padding takes the value of 页_赞助, which is 14 pixels.
-            菜单项样式.padding.left = 页_赞助;
+            菜单项样式.padding.left = 14;
 
             // Copies the menu-item style, so it keeps its font, size, alignment and padding.
             菜单项选中样式 = new GUIStyle(菜单项样式);
