@@ -12,7 +12,7 @@ namespace CybeRix
         private static readonly int[] 属性列 = { 30, 31, 32 };
         internal static bool 框选开 = false;
         internal static bool 粘贴待定 = false;
-        internal static UnityEngine.Rect 建造工具条区域 = new UnityEngine.Rect(0, 0, 0, 0);
+        internal static Rect 建造工具条区域 = new Rect(0, 0, 0, 0);
         private bool 显示 = false;
         private int 当前页 = 1;
         private readonly List<Rect> 禁止拖动区域 = new List<Rect>();
