@@ -154,7 +154,7 @@ namespace CybeRix
             long 亿 = v / 1000000000L, 万 = v % 1000000000L;
             // The high part is capped at int.MaxValue, so totals above about 2.1e18 are not stored
             // in full.
-            if (亿 > 2147483647L) 亿 = 2147483647L;
+            if (亿 > int.MaxValue) 亿 = int.MaxValue;
             Mainload.CGNum[0] = 万.ToString();
             Mainload.CGNum[2] = 亿.ToString();
         }
@@ -162,7 +162,7 @@ namespace CybeRix
         {
             if (v < 0) v = 0;
             // Ingots are capped at int.MaxValue.
-            if (v > 2147483647L) v = 2147483647L;
+            if (v > int.MaxValue) v = int.MaxValue;
             while (Mainload.CGNum.Count < 2) Mainload.CGNum.Add("0");
             Mainload.CGNum[1] = v.ToString();
         }
@@ -273,8 +273,8 @@ namespace CybeRix
         {
             // NaN maps to 0. Values past the long range clamp to its ends.
             if (double.IsNaN(d)) return 0L;
-            if (d > 9.223372036854776e18) return long.MaxValue;
-            if (d < -9.223372036854776e18) return long.MinValue;
+            if (d > long.MaxValue) return long.MaxValue;
+            if (d < long.MinValue) return long.MinValue;
             // Math.Round rounds halves to even, so 2.5 becomes 2.
             return (long)Math.Round(d);
         }
