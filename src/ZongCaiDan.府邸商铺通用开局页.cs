@@ -151,12 +151,12 @@ namespace CybeRix
             if (v < 0) v = 0;
             while (Mainload.CGNum.Count < 3) Mainload.CGNum.Add("0");
             // Example: 3,000,000,500 splits into 3 in CGNum[2] and 500 in CGNum[0].
-            long 亿 = v / 1000000000L, 万 = v % 1000000000L;
+            long 十亿 = v / 1000000000L, 余数 = v % 1000000000L;
             // The high part is capped at int.MaxValue, so totals above about 2.1e18 are not stored
             // in full.
-            if (亿 > int.MaxValue) 亿 = int.MaxValue;
-            Mainload.CGNum[0] = 万.ToString();
-            Mainload.CGNum[2] = 亿.ToString();
+            if (十亿 > int.MaxValue) 十亿 = int.MaxValue;
+            Mainload.CGNum[0] = 余数.ToString();
+            Mainload.CGNum[2] = 十亿.ToString();
         }
         internal static void 写元宝(long v)
         {
