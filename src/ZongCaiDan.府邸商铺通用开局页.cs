@@ -14,7 +14,7 @@ namespace CybeRix
         internal static bool 粘贴待定 = false;
         internal static Rect 建造工具条区域 = new Rect(0, 0, 0, 0);
         private bool 显示 = false;
-        private int 当前页 = 1;
+        private int 当前页 = 页_府邸;
         private readonly List<Rect> 禁止拖动区域 = new List<Rect>();
 
         private string[] 输入值 = new string[3];
