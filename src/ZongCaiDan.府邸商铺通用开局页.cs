@@ -45,7 +45,7 @@ namespace CybeRix
         private string 技能等级输入 = "0";
         private string 幸运输入 = "";
 
-        // ---------- 有福同享 ----------
+        // ---------- 角色 ----------
         private bool 自动配马 = true;
         private bool 自动全满族人 = true;
         private int 角色目标 = -1;
@@ -115,7 +115,7 @@ namespace CybeRix
         private string 金钱输入 = "", 元宝输入 = "";
         private readonly Dictionary<string, int[]> 原始值表 = new Dictionary<string, int[]>();
 
-        // ---------- 框选 / 复制 / 粘贴 / 镜像 ----------
+        // ---------- 框选 / 复制 / 粘贴 / 镜头 ----------
         private readonly List<string> 框选选中 = new List<string>();
         private readonly List<string[]> 框选剪贴板 = new List<string[]>();
         private readonly List<KeyValuePair<GameObject, Vector2Int>> 预览物 = new List<KeyValuePair<GameObject, Vector2Int>>();
