@@ -54,8 +54,8 @@ namespace CybeRix
                 // 没有对路的就生成一名
                 if (挑中 < 0)
                 {
-                    int 种族 = TrueRandom.GetRanom(2);   // 0/1
-                    挑中 = 生成门客(种族, 培养偏好, 0, 5);
+                    int 性别 = TrueRandom.GetRanom(2);   // 0/1
+                    挑中 = 生成门客(性别, 培养偏好, 0, 5);
                     if (挑中 >= 0) 日志?.LogDebug("全家没有对应门客，已自动生成一名：" + 技能名[培养偏好]);
                 }
                 // A negative index from 生成门客 means nothing was generated, so nothing is assigned.
@@ -76,9 +76,9 @@ namespace CybeRix
 
         /// <summary>
         /// Appends a new idle retainer to MenKe_Now and returns its index, or -1 when it can't.
-        /// 种族 is the gender (0/1), 技能 the skill kind 1..6, 天赋 0 = 无, 品性 0 = 随机.
+        /// 性别 is the gender (0/1), 技能 the skill kind 1..6, 天赋 0 = 无, 品性 0 = 随机.
         /// </summary>
-        internal static int 生成门客(int 种族, int 技能, int 天赋, int 品性)
+        internal static int 生成门客(int 性别, int 技能, int 天赋, int 品性)
         {
             try
             {
@@ -89,7 +89,7 @@ namespace CybeRix
                 if (品性 <= 0 || 品性 >= 品性名.Length) 品性 = TrueRandom.GetRanom(品性名.Length - 1) + 1;
                 int 天赋值 = 天赋 > 0 ? 50 + TrueRandom.GetRanom(51) : 0;
                 // [2] is laid out as Member_now[4]: name|品性|天赋|天赋值|性别|寿元|技能|幸运|0|喜好.
-                string 资料 = "门客" + 新ID + "|" + 品性 + "|" + 天赋 + "|" + 天赋值 + "|" + 种族 + "|" + (60 + TrueRandom.GetRanom(21)) + "|" + 技能 + "|" + TrueRandom.GetRanom(101) + "|0|0";
+                string 资料 = "门客" + 新ID + "|" + 品性 + "|" + 天赋 + "|" + 天赋值 + "|" + 性别 + "|" + (60 + TrueRandom.GetRanom(21)) + "|" + 技能 + "|" + TrueRandom.GetRanom(101) + "|0|0";
                 Mainload.MenKe_Now.Add(new List<string> {
                     新ID, "0", 资料, "20",
                     (10 + TrueRandom.GetRanom(51)).ToString(), (10 + TrueRandom.GetRanom(51)).ToString(), (10 + TrueRandom.GetRanom(51)).ToString(),
@@ -168,7 +168,7 @@ namespace CybeRix
                     日志.LogDebug("门客自动安排：" + 安排数 + " 名，城市=" + 城);
                 }
             }
-            catch (Exception 面板异常) { 日志.LogWarning("门客自动安排失败：" + 面板异常.Message); }
+            catch (Exception 异常) { 日志.LogWarning("门客自动安排失败：" + 异常.Message); }
         }
 
         private bool 解除门客工作(int 索引)
@@ -178,8 +178,8 @@ namespace CybeRix
                 if (索引 < 0 || 索引 >= Mainload.MenKe_Now.Count) return false;
                 List<string> 行 = Mainload.MenKe_Now[索引];
                 if (行 == null || 行.Count < 17) return false;
-                string 物品 = 行[10];
-                if (物品 != "17" && 物品 != "18" && 物品 != "19" && 物品 != "20") return false;
+                string 状态 = 行[10];
+                if (状态 != "17" && 状态 != "18" && 状态 != "19" && 状态 != "20") return false;
 
                 int 城; string[] 位置 = 行[9].Split('|');
                 if (位置.Length < 1 || !int.TryParse(位置[0], out 城)) return false;
@@ -190,14 +190,14 @@ namespace CybeRix
                 float 经商 = 读浮点(行[4]), 乡务 = 读浮点(行[5]), 管家 = 读浮点(行[6]), 加成 = 读浮点(行[15]);
                 // Subtracts the retainer's current stats, clamped at 0, so the city total never
                 // goes negative. For example, slot 0 at "5" with 经商 3 and 乡务 4 becomes 0, not -2.
-                if (物品 == "17") 城加成[0] = Mathf.Max(0f, 读浮点(城加成[0]) - 经商 - 乡务).ToString();
-                else if (物品 == "18") 城加成[1] = Mathf.Max(0f, 读浮点(城加成[1]) - 管家).ToString();
-                else if (物品 == "19") 城加成[2] = Mathf.Max(0f, 读浮点(城加成[2]) - 加成).ToString();
-                else if (物品 == "20") 城加成[3] = Mathf.Max(0f, 读浮点(城加成[3]) - 加成).ToString();
+                if (状态 == "17") 城加成[0] = Mathf.Max(0f, 读浮点(城加成[0]) - 经商 - 乡务).ToString();
+                else if (状态 == "18") 城加成[1] = Mathf.Max(0f, 读浮点(城加成[1]) - 管家).ToString();
+                else if (状态 == "19") 城加成[2] = Mathf.Max(0f, 读浮点(城加成[2]) - 加成).ToString();
+                else if (状态 == "20") 城加成[3] = Mathf.Max(0f, 读浮点(城加成[3]) - 加成).ToString();
                 Mainload.CityData_now[城][0][16] = string.Join("|", 城加成);
 
                 行[9] = "0|null|null";
-                行[10] = "0";                   // 物品=0，不是工作
+                行[10] = "0";                   // 状态=0，不是工作
                 行[12] = "1";
                 // A released retainer is excluded from 门客自动安排 until it is called with 清排除 true.
                 门客工作排除.Add(行[0]);
@@ -311,8 +311,8 @@ namespace CybeRix
                 {
                     List<string> 门客 = Mainload.MenKe_Now[i];
                     if (门客 == null || 门客.Count < 17) continue;
-                    string 物品ID = 门客[10];
-                    if (物品ID == "17" || 物品ID == "18" || 物品ID == "19" || 物品ID == "20") 工作中.Add(i);
+                    string 状态 = 门客[10];
+                    if (状态 == "17" || 状态 == "18" || 状态 == "19" || 状态 == "20") 工作中.Add(i);
                 }
             }
             catch { }
