@@ -454,7 +454,7 @@ namespace CybeRix
                     if (GUI.Button(new Rect(x + 352, 录顶, 58, 28), 锁住 ? "已锁" : "锁", 锁住 ? 选中按钮样式 : 小按钮样式))
                     {
                         // Locking captures the currently shown value. Unparsable text locks at 0.
-                        if (锁住) 锁[f] = -1; else { int 谁; int.TryParse(当前, out 谁); 锁[f] = 谁; }
+                        if (锁住) 锁[f] = -1; else { int 值; int.TryParse(当前, out 值); 锁[f] = 值; }
                         提示文字 = 锁住 ? 角色数值名[i] + "已解锁" : 角色数值名[i] + "已锁在 " + 锁[f];
                         提示倒计时 = 240;
                     }
@@ -677,9 +677,9 @@ namespace CybeRix
             List<KeyValuePair<int, string>> 选项 = new List<KeyValuePair<int, string>>();
             // Key -1 matches the "none" value that 功名名 and 功名当前值 use.
             选项.Add(new KeyValuePair<int, string>(-1, "无"));
-            int XM = 0;
-            try { XM = AllText.Text_All_GongMing.Count; } catch { }
-            for (int i = 0; i < XM; i++)
+            int n = 0;
+            try { n = AllText.Text_All_GongMing.Count; } catch { }
+            for (int i = 0; i < n; i++)
             {
                 string 名字 = "?";
                 try { 名字 = AllText.Text_All_GongMing[i][Mainload.SetData[4]]; } catch { }
