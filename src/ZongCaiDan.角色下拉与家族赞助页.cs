@@ -70,13 +70,13 @@ namespace CybeRix
             选项.Add(new KeyValuePair<int, string>(0, "（不选封地）"));
             int n = 0;
             try { n = Mainload.Fengdi_now.Count; } catch { }
-            string 本人名 = "";
-            try { 本人名 = 行[0]; } catch { }
+            string 本人ID = "";
+            try { 本人ID = 行[0]; } catch { }
             // Index 0 is reserved for "no fief", so real fiefs start at 1.
             for (int i = 1; i < n; i++)
             {
                 string 说明 = 封地全名(i);
-                string 所有者 = 封地被谁用(i, 本人名);
+                string 所有者 = 封地被谁用(i, 本人ID);
                 if (所有者 != null) 说明 += "（已封给" + 所有者 + "）";
                 else
                 {
@@ -89,7 +89,7 @@ namespace CybeRix
             {
                 if (选中 > 0)
                 {
-                    string 谁 = 封地被谁用(选中, 本人名);
+                    string 谁 = 封地被谁用(选中, 本人ID);
                     // A fief held by another ranked member is refused. The dropdown closes and the
                     // current selection is kept.
                     if (谁 != null) { 提示文字 = "这块封地已经封给 " + 谁 + " 了（一个郡只能一个封地）"; 提示倒计时 = 300; 封地下拉开 = false; return; }
@@ -97,8 +97,8 @@ namespace CybeRix
                 爵位选封地 = 选中;
                 if (选中 > 0)
                 {
-                    // The fief is marked as the family's own before the rank is re-applied, so 79
-                    // will show it as "（自家）".
+                    // The fief is marked as the family's own before the rank is re-applied, so the
+                    // dropdown shows it as "（自家）".
                     try { Mainload.Fengdi_now[选中][0] = "1"; } catch { }
                     int 爵 = 爵位当前值(行);
                     // Re-applies the current rank with the new fief. With rank 0 there is no title
@@ -147,10 +147,10 @@ namespace CybeRix
         {
             try
             {
-                string[] G = 行[12].Split('|')[0].Split('@');
+                string[] 段 = 行[12].Split('|')[0].Split('@');
                 // Only a look of type "5" counts as a robe. Any other look reads as 0, which is
                 // casual dress.
-                if (G.Length > 1 && G[0] == "5" && int.TryParse(G[1], out int v)) return v;
+                if (段.Length > 1 && 段[0] == "5" && int.TryParse(段[1], out int v)) return v;
             }
             catch { }
             return 0;
