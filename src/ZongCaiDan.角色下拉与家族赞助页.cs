@@ -552,10 +552,9 @@ namespace CybeRix
         {
             try
             {
-                var asm = typeof(ZongCaiDan).Assembly;
                 // The name must match the embedded manifest resource name exactly. If not found,
                 // the stream is null.
-                using (var 流 = asm.GetManifestResourceStream(资源名))
+                using (var 流 = typeof(ZongCaiDan).Assembly.GetManifestResourceStream(资源名))
                 {
                     if (流 == null) return null;
                     byte[] 字节 = new byte[流.Length];
@@ -579,7 +578,7 @@ namespace CybeRix
                 // The BepInEx plugin folder is tried first, then the plugins folder relative to
                 // the game data folder.
                 string[] 路径们 = new string[] {
-                    Path.Combine(BepInEx.Paths.PluginPath, 文件名),
+                    Path.Combine(Paths.PluginPath, 文件名),
                     Path.Combine(Application.dataPath, "..", "BepInEx", "plugins", 文件名) };
                 for (int i = 0; i < 路径们.Length; i++)
                 {
