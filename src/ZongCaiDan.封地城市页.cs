@@ -24,8 +24,8 @@ namespace CybeRix
                 封地目标 = 1;
                 try
                 {
-                    string[] 命 = (Mainload.SceneID ?? "").Split('|');
-                    if (命.Length >= 2) { int 势 = int.Parse(命[1]); if (命[0] == "Z" && 势 > 0 && 势 < 数) 封地目标 = 势; }
+                    string[] 段 = (Mainload.SceneID ?? "").Split('|');
+                    if (段.Length >= 2) { int 编号 = int.Parse(段[1]); if (段[0] == "Z" && 编号 > 0 && 编号 < 数) 封地目标 = 编号; }
                 }
                 catch { }
                 封地税缓存 = -1;
@@ -228,14 +228,14 @@ namespace CybeRix
                 城市目标 = 0;
                 try
                 {
-                    string 命 = Mainload.SceneID;
-                    if (!string.IsNullOrEmpty(命))
+                    string 场景 = Mainload.SceneID;
+                    if (!string.IsNullOrEmpty(场景))
                     {
-                        string[] 段 = 命.Split('|');
-                        int 势;
+                        string[] 段 = 场景.Split('|');
+                        int 编号;
                         // SceneID "S|n" or "C|n" with 0 ≤ n < count picks the current city.
                         // Otherwise the target stays at city 0.
-                        if (段.Length >= 2 && (段[0] == "S" || 段[0] == "C") && int.TryParse(段[1], out 势) && 势 >= 0 && 势 < 城数) 城市目标 = 势;
+                        if (段.Length >= 2 && (段[0] == "S" || 段[0] == "C") && int.TryParse(段[1], out 编号) && 编号 >= 0 && 编号 < 城数) 城市目标 = 编号;
                     }
                 }
                 catch { }
