@@ -131,10 +131,10 @@ namespace CybeRix
             农场住房倍输入 = 画输入框(new Rect(x + 182f, 行y, 80f, 30f), 农场住房倍输入, 6);
             if (GUI.Button(new Rect(x + 270f, 行y, 70f, 30f), "应用", 小按钮样式))
             {
-                float v2;
-                if (float.TryParse((农场住房倍输入 ?? "").Trim(), out v2) && v2 >= 0.1f && v2 <= 1000f)
+                float 倍;
+                if (float.TryParse((农场住房倍输入 ?? "").Trim(), out 倍) && 倍 >= 0.1f && 倍 <= 1000f)
                 {
-                    应用农场住房倍数(v2); 配置_农场住房倍.Value = v2; 农场住房倍输入 = v2.ToString("0.##");
+                    应用农场住房倍数(倍); 配置_农场住房倍.Value = 倍; 农场住房倍输入 = 倍.ToString("0.##");
                 }
                 else { 提示文字 = "倍数填 0.1 ~ 1000 之间的数"; 提示倒计时 = 300; }
             }
