@@ -234,7 +234,7 @@ namespace CybeRix
             // Example: 100 × 1.5 = 150, and 3,000,000 × 1000 is capped at 2147483647 instead of
             // wrapping negative.
             if (Mathf.Abs(倍 - 1f) < 0.0001f) return 值;   // 倍率 1 原样返回，免得大数经 double 会在舍入时变样
-            long v = (long)System.Math.Round((double)值 * 倍);
+            long v = (long)Math.Round((double)值 * 倍);
             if (v > int.MaxValue) v = int.MaxValue;
             if (v < int.MinValue) v = int.MinValue;
             return (int)v;
@@ -454,12 +454,12 @@ namespace CybeRix
                     // The division assumes 当前 already includes the old multiplier, so it recovers
                     // the unscaled capacity. Example: 300 at ×1.5 gives a base of 200. The
                     // Mathf.Max floor keeps a zero multiplier from dividing by zero.
-                    基础 += (long)System.Math.Round(当前 / Mathf.Max(0.0001f, 旧));
+                    基础 += (long)Math.Round(当前 / Mathf.Max(0.0001f, 旧));
                 }
                 // Only the difference is added, because the stored total already holds the old
                 // scaling. Example: base 200 going from ×1.5 to ×2 adds 0.5 × 200 = 100. Lowering
                 // the multiplier gives a negative amount, which is floored at 0 below.
-                long 差额 = (long)System.Math.Round((新倍 - 旧) * 基础);
+                long 差额 = (long)Math.Round((新倍 - 旧) * 基础);
                 if (差额 != 0)
                 {
                     // An unparsable stored total counts as 0 before the amount is added.
@@ -491,9 +491,9 @@ namespace CybeRix
                     if (!int.TryParse(条[1], out 地) || !int.TryParse(条[2], out 下)) continue;
                     int 当前 = FormulaData.MaNum_HorseRoom(地, 下);
                     if (当前 <= 0) continue;
-                    基础 += (long)System.Math.Round(当前 / Mathf.Max(0.0001f, 旧));
+                    基础 += (long)Math.Round(当前 / Mathf.Max(0.0001f, 旧));
                 }
-                long 差额 = (long)System.Math.Round((新倍 - 旧) * 基础);
+                long 差额 = (long)Math.Round((新倍 - 旧) * 基础);
                 if (差额 != 0)
                 {
                     long 现; long.TryParse(Mainload.FamilyData[6], out 现);
