@@ -61,7 +61,7 @@ namespace CybeRix
         /// This sums the three stats at indexes 3 to 5. A field that doesn't parse adds 0, and a
         /// short or missing entry returns 0, so a broken horse sorts as the worst.
         /// </summary>
-        private static int 马属性和(int i) { try { var E = Mainload.Horse_Have[i]; int s = 0; for (int k = 3; k <= 5; k++) { int v; if (int.TryParse(E[k], out v)) s += v; } return s; } catch { return 0; } }
+        private static int 马属性和(int i) { try { var 马 = Mainload.Horse_Have[i]; int s = 0; for (int k = 3; k <= 5; k++) { int v; if (int.TryParse(马[k], out v)) s += v; } return s; } catch { return 0; } }
 
         // 🔑 秘籍：把空马槽里的马分给无马的成年族人（Horse_Have[i][6] 记骑马的人）。
         // 马按三维之和从好到差分；空槽不够就不分。
@@ -104,24 +104,24 @@ namespace CybeRix
         // 建造面板打开时的框选工具条和绘制层（每帧画框选矩形、已选高亮）
         private void 绘制建造框选()
         {
-            bool 建建造 = false;
-            try { 建建造 = Mainload.isBuildPanelOpen; } catch { }
+            bool 面板开 = false;
+            try { 面板开 = Mainload.isBuildPanelOpen; } catch { }
             // This fires only on the closed→open edge. It switches box-select on and remembers the
             // camera rotation so closing can undo any Ctrl+right-drag turning.
-            if (建建造 && !上次建造面板开)
+            if (面板开 && !上次建造面板开)
             {
                 框选开 = true;
                 try { if (Camera.main != null) 原镜头旋转 = Camera.main.transform.rotation; } catch { }
             }
-            if (!建建造 && 上次建造面板开)
+            if (!面板开 && 上次建造面板开)
             {
                 // 面板关掉时把镜头转回打开前的样子
                 try { if (Camera.main != null) Camera.main.transform.rotation = 原镜头旋转; } catch { }
             }
             // This must be stored before the early return below, or the open/close edges would
             // fire again on every frame.
-            上次建造面板开 = 建建造;
-            if (!建建造)
+            上次建造面板开 = 面板开;
+            if (!面板开)
             {
                 // The reset runs only while some mode is still active. The preview is not
                 // destroyed again on every closed frame.
@@ -272,11 +272,11 @@ namespace CybeRix
             {
                 try
                 {
-                    Camera 主机 = Camera.main;
+                    Camera 主相机 = Camera.main;
                     // The camera turns 0.4° about world z per pixel, so a 50 px drag to the right
                     // turns −20°. The event is used here so the same drag never reaches
                     // box-select.
-                    if (主机 != null) 主机.transform.Rotate(0f, 0f, -e.delta.x * 0.4f, Space.World);
+                    if (主相机 != null) 主相机.transform.Rotate(0f, 0f, -e.delta.x * 0.4f, Space.World);
                 }
                 catch { }
                 e.Use(); return;
