@@ -432,7 +432,7 @@ namespace CybeRix
             }
             if (场景组件缓存 == null) 场景组件缓存 = FindObjectOfType<PerBackMapScene>();
         }
-        private System.Collections.Generic.IEnumerable<Transform> 建造容器们()
+        private IEnumerable<Transform> 建造容器们()
         {
             if (场景组件缓存 == null) yield break;
             Transform t = 场景组件缓存.transform;
