@@ -30,8 +30,8 @@ namespace CybeRix
                     Transform vis = root.GetChild(i);
                     PerBuildScene pbs = vis.GetComponent<PerBuildScene>();
                     if (pbs == null || !s.Contains(pbs.BuildBigClass + "|" + vis.gameObject.name)) continue;
-                    bool vis1; Vector3 sp = 建筑屏幕中心(vis, c, out vis1);
-                    if (!vis1) continue;
+                    bool valid; Vector3 sp = 建筑屏幕中心(vis, c, out valid);
+                    if (!valid) continue;
                     // Draws a 26-pixel square centred on the building's screen point.
                     画矩形边框(new Rect(sp.x - 13f, sp.y - 13f, 26f, 26f), 2f);
                 }
