@@ -53,24 +53,24 @@ namespace CybeRix
             try
             {
                 List<List<string>> tgt = null;
-                int dcol = 3;
+                int di = 3;
                 switch (类)
                 {
-                    // dcol here is the position column of each class, the same indices used as di
-                    // in 执行框选复制.
-                    case "M": tgt = Mainload.BuildInto_m; dcol = 5; break;
-                    case "Z": tgt = Mainload.BuildInto_z; dcol = 3; break;
-                    case "S": tgt = Mainload.BuildInto_s; dcol = 4; break;
-                    case "C": tgt = Mainload.BuildInto_c; dcol = 3; break;
-                    case "H": tgt = Mainload.BuildInto_h; dcol = 3; break;
-                    case "L": tgt = Mainload.BuildInto_l; dcol = 3; break;
+                    // di is the position column of each class, the same indices as in
+                    // 执行框选复制.
+                    case "M": tgt = Mainload.BuildInto_m; di = 5; break;
+                    case "Z": tgt = Mainload.BuildInto_z; di = 3; break;
+                    case "S": tgt = Mainload.BuildInto_s; di = 4; break;
+                    case "C": tgt = Mainload.BuildInto_c; di = 3; break;
+                    case "H": tgt = Mainload.BuildInto_h; di = 3; break;
+                    case "L": tgt = Mainload.BuildInto_l; di = 3; break;
                 }
                 if (tgt == null || tgt.Count == 0) return;
                 // Precondition: the new row has just been appended to the end of this class's
                 // list, as the paste loop does right after AddBuildNew.
                 int rr = tgt.Count - 1;
                 List<string> nr = tgt[rr];
-                string[] xy = nr[dcol].Split('|');
+                string[] xy = nr[di].Split('|');
                 int PA, PB;
                 if (xy.Length < 2 || !int.TryParse(xy[0], out PA) || !int.TryParse(xy[1], out PB)) return;
                 Transform parent = 建筑容器(类);
