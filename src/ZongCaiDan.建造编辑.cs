@@ -397,8 +397,8 @@ namespace CybeRix
                 {
                     try
                     {
-                        int tmp1 = eA + int.Parse(d[2]) - cA, tmp2 = eB + int.Parse(d[3]) - cB;
-                        string posi = tmp1 + "|" + tmp2;
+                        int posA = eA + int.Parse(d[2]) - cA, posB = eB + int.Parse(d[3]) - cB;
+                        string posi = posA + "|" + posB;
                         // An empty last column is passed as the literal "null".
                         string qArg = (d.Length > 5 && !string.IsNullOrEmpty(d[5])) ? d[5] : "null";
                         if (d[0] == "Z" || d[0] == "L") FormulaData.AddBuildNew(d[0], sceneIndex, d[1], posi, field, d[4], true, qArg);
