@@ -328,10 +328,10 @@ namespace CybeRix
                     }
                     if (nr == null) continue;
                     // The position is stored as "A|B".
-                    string[] PA = nr[di].Split('|');
+                    string[] AB = nr[di].Split('|');
                     // Clipboard layout: class, build id, A, B, then columns zh and dcol, which
                     // paste passes to AddBuildNew as d[4] and d[5].
-                    框选剪贴板.Add(new string[] { pa[0], nr[1], PA[0], PA[1], nr[zh], nr[dcol] });
+                    框选剪贴板.Add(new string[] { pa[0], nr[1], AB[0], AB[1], nr[zh], nr[dcol] });
                 }
                 catch { }
             }
