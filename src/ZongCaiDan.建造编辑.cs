@@ -489,7 +489,7 @@ namespace CybeRix
                     foreach (MonoBehaviour mb in pg.GetComponentsInChildren<MonoBehaviour>(true)) mb.enabled = false;
                     foreach (Collider co in pg.GetComponentsInChildren<Collider>(true)) co.enabled = false;
                     foreach (Collider2D co2 in pg.GetComponentsInChildren<Collider2D>(true)) co2.enabled = false;
-                    foreach (UnityEngine.UI.Graphic g in pg.GetComponentsInChildren<UnityEngine.UI.Graphic>(true)) g.raycastTarget = false;
+                    foreach (Graphic g in pg.GetComponentsInChildren<Graphic>(true)) g.raycastTarget = false;
                     foreach (SpriteRenderer sr in pg.GetComponentsInChildren<SpriteRenderer>(true))
                     { Color cc = sr.color; sr.color = new Color(cc.r, cc.g, cc.b, 0.55f); sr.sortingOrder += 50; }
                     pg.transform.localScale = Vector3.one;
