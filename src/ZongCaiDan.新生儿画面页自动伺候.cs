@@ -19,7 +19,7 @@ namespace CybeRix
         /// effect on them. It finds the child's member index, applies the setup, and then, unless
         /// full-auto is off, fills in a name and presses confirm.
         /// </summary>
-        internal System.Collections.IEnumerator 新生儿自动流程(Event_1_PanelA 面板)
+        internal IEnumerator 新生儿自动流程(Event_1_PanelA 面板)
         {
             // 先等几帧，让原版那堆初始化跑完
             yield return new WaitForSecondsRealtime(0.5f);
@@ -48,9 +48,9 @@ namespace CybeRix
             if (宝宝 >= 0 && 宝宝 < Mainload.Member_now.Count)
             {
                 try { 自动配置新生儿(宝宝); }
-                catch (Exception cf) { var e = cf; 日志.LogWarning("新生儿自动配置失败：" + e.Message); }
+                catch (Exception e) { 日志.LogWarning("新生儿自动配置失败：" + e.Message); }
                 try { if (培养偏好 > 0) 自动选先生(); }
-                catch (Exception cg) { var e = cg; 日志.LogWarning("新生儿自动配先生失败：" + e.Message); }
+                catch (Exception e) { 日志.LogWarning("新生儿自动配先生失败：" + e.Message); }
             }
 
             // 「新生儿全自动」关掉时只做上面的安排，名字和确认留给玩家
@@ -75,7 +75,7 @@ namespace CybeRix
                     if (rand != null) rand.Invoke(面板, null);
                 }
             }
-            catch (Exception cm) { var e = cm; 日志.LogWarning("新生儿随机取名失败：" + e.Message); }
+            catch (Exception e) { 日志.LogWarning("新生儿随机取名失败：" + e.Message); }
 
             // 2) 等一帧再点确认（SureBT）
             yield return null;
@@ -92,7 +92,7 @@ namespace CybeRix
                     提示倒计时 = 300;
                 }
             }
-            catch (Exception cn) { var e = cn; 日志.LogWarning("新生儿自动确认失败：" + e.Message); }
+            catch (Exception e) { 日志.LogWarning("新生儿自动确认失败：" + e.Message); }
         }
 
         /// <summary>
