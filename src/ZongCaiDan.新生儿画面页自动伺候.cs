@@ -153,7 +153,7 @@ namespace CybeRix
             List<string> p = Mainload.Member_now[索引];
             if (p == null) return;
 
-            String[] eq = p[29].Split(new char[] { '|' });
+            string[] eq = p[29].Split(new char[] { '|' });
             // With fewer than three '|' parts, all three slots reset to "null". With more than
             // three, the extra parts survive the join below untouched.
             if (eq.Length < 3) eq = new string[] { "null", "null", "null" };
@@ -184,7 +184,7 @@ namespace CybeRix
                     int 分;
                     try
                     {
-                        String[] v = Mainload.AllPropdata[pid][2].Split(new char[] { '|' });
+                        string[] v = Mainload.AllPropdata[pid][2].Split(new char[] { '|' });
                         分 = 0;
                         // The score is the sum of the first eight '|' fields that parse; the rest
                         // are ignored. Example: "3|0|-2|x|5" scores 6.
@@ -201,21 +201,21 @@ namespace CybeRix
 
                 try
                 {
-                    String[] jsonParts = Mainload.AllPropdata[bestId][2].Split(new char[] { '|' });
+                    string[] 装备属性 = Mainload.AllPropdata[bestId][2].Split(new char[] { '|' });
                     // This needs at least eight '|' fields in the item record, the last four numeric.
                     // Any other record throws here, before anything is added, the catch below
                     // swallows it, and the slot stays "null" with stock unchanged.
-                    for (int k = 4; k < 8; k++) int.Parse(jsonParts[k]);
-                    p[7] = FormulaData.YiBaiNumChange(p[7], jsonParts[0], true);
-                    p[8] = FormulaData.YiBaiNumChange(p[8], jsonParts[1], true);
-                    p[9] = FormulaData.YiBaiNumChange(p[9], jsonParts[2], true);
-                    p[10] = FormulaData.YiBaiNumChange(p[10], jsonParts[3], true);
-                    p[21] = (int.Parse(p[21]) + int.Parse(jsonParts[4])).ToString();
-                    p[11] = (int.Parse(p[11]) + int.Parse(jsonParts[5])).ToString();
-                    p[20] = (int.Parse(p[20]) + int.Parse(jsonParts[6])).ToString();
-                    String[] j1 = p[4].Split(new char[] { '|' });
-                    if (j1.Length > 7) j1[7] = (int.Parse(j1[7]) + int.Parse(jsonParts[7])).ToString();
-                    p[4] = string.Join("|", j1);
+                    for (int k = 4; k < 8; k++) int.Parse(装备属性[k]);
+                    p[7] = FormulaData.YiBaiNumChange(p[7], 装备属性[0], true);
+                    p[8] = FormulaData.YiBaiNumChange(p[8], 装备属性[1], true);
+                    p[9] = FormulaData.YiBaiNumChange(p[9], 装备属性[2], true);
+                    p[10] = FormulaData.YiBaiNumChange(p[10], 装备属性[3], true);
+                    p[21] = (int.Parse(p[21]) + int.Parse(装备属性[4])).ToString();
+                    p[11] = (int.Parse(p[11]) + int.Parse(装备属性[5])).ToString();
+                    p[20] = (int.Parse(p[20]) + int.Parse(装备属性[6])).ToString();
+                    string[] p4 = p[4].Split(new char[] { '|' });
+                    if (p4.Length > 7) p4[7] = (int.Parse(p4[7]) + int.Parse(装备属性[7])).ToString();
+                    p[4] = string.Join("|", p4);
 
                     eq[i] = bestId.ToString();
 
