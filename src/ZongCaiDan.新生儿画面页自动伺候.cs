@@ -722,13 +722,13 @@ namespace CybeRix
                 if (t == null) return 默认值;
                 UnityEngine.Object[] 全面板 = Resources.FindObjectsOfTypeAll(t);
                 if (全面板 == null) return 默认值;
-                FieldInfo F = t.GetField("LvMax", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                if (F == null) return 默认值;
+                FieldInfo 等级上限字段 = t.GetField("LvMax", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+                if (等级上限字段 == null) return 默认值;
                 for (int i = 0; i < 全面板.Length; i++)
                 {
                     MonoBehaviour 面板 = 全面板[i] as MonoBehaviour;
                     if (面板 == null) continue;
-                    object v = F.GetValue(面板);
+                    object v = 等级上限字段.GetValue(面板);
                     if (v is int && (int)v > 0) return (int)v;
                 }
             }
