@@ -335,9 +335,9 @@ namespace CybeRix
                 // Example: i = 5 sits at column 1, row 1, which is x + 162, y + 44.
                 int 列 = i % 4;
                 int 行 = i / 4;
-                float bx = x + 列 * 162, bY = 当前y + 行 * 44;
+                float bx = x + 列 * 162, by = 当前y + 行 * 44;
                 string 标 = 常用分辨率[i][0] + " × " + 常用分辨率[i][1];
-                if (GUI.Button(new Rect(bx, bY, 150, 34), 标, 按钮样式))
+                if (GUI.Button(new Rect(bx, by, 150, 34), 标, 按钮样式))
                 {
                     选宽 = 常用分辨率[i][0];
                     选高 = 常用分辨率[i][1];
@@ -386,11 +386,11 @@ namespace CybeRix
             };
             for (int i = 0; i < 常用窗体.Length; i++)
             {
-                float bx = x + (i % 3) * 200, bY = 当前y + (i / 3) * 40;
+                float bx = x + (i % 3) * 200, by = 当前y + (i / 3) * 40;
                 // A preset is highlighted when both sides are within 1 pixel of the current menu
                 // size.
                 bool 当前 = Mathf.Abs(菜单宽 - 常用窗体[i][0]) < 1f && Mathf.Abs(菜单高 - 常用窗体[i][1]) < 1f;
-                if (GUI.Button(new Rect(bx, bY, 190, 34), 常用窗体[i][0] + " × " + 常用窗体[i][1], 当前 ? 选中按钮样式 : 按钮样式))
+                if (GUI.Button(new Rect(bx, by, 190, 34), 常用窗体[i][0] + " × " + 常用窗体[i][1], 当前 ? 选中按钮样式 : 按钮样式))
                 {
                     菜单宽 = 常用窗体[i][0];
                     菜单高 = 常用窗体[i][1];
