@@ -302,7 +302,7 @@ namespace CybeRix {
     static class 补丁_商铺营收真值 {
         static void Postfix(ShopPanelA __instance) {
             try {
-                int 从人所属商铺 = HarmonyLib.Traverse.Create(__instance).Field("ShopStreetIndex").GetValue<int>();
+                int 从人所属商铺 = Traverse.Create(__instance).Field("ShopStreetIndex").GetValue<int>();
                 double 真 = ZongCaiDan.商铺真营收(从人所属商铺, Mainload.BuildIndex_click);
                 if (double.IsNaN(真)) return;
                 double 奇 = 0d;
@@ -328,7 +328,7 @@ namespace CybeRix {
                 if (double.IsNaN(真值)) return;
                 // Below the int limit the game's own cost is left in place.
                 if (真值 > 2147483647.0) {
-                    HarmonyLib.Traverse.Create(__instance).Field("BuyMunjuCost").SetValue(int.MaxValue);
+                    Traverse.Create(__instance).Field("BuyMunjuCost").SetValue(int.MaxValue);
                 }
             } catch { }
         }
