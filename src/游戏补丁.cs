@@ -327,7 +327,7 @@ namespace CybeRix {
                 double 真值 = ZongCaiDan.民居真价();
                 if (double.IsNaN(真值)) return;
                 // Below the int limit the game's own cost is left in place.
-                if (真值 > 2147483647.0) {
+                if (真值 > int.MaxValue) {
                     Traverse.Create(__instance).Field("BuyMunjuCost").SetValue(int.MaxValue);
                 }
             } catch { }
@@ -584,7 +584,7 @@ namespace CybeRix {
                          + Math.Ceiling(__3 / 100d * 200000d * (率C / 100d));
                 // Zero whenever __1 is not positive, regardless of the other two terms.
                 if (__1 <= 0 || 税 < 0d) 税 = 0d;
-                if (税 > 2147483647.0) 税 = 2147483647.0;
+                if (税 > int.MaxValue) 税 = int.MaxValue;
                 __result = (int)税;
                 return false;
             } catch { return true; }
