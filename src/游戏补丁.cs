@@ -116,9 +116,9 @@ namespace CybeRix {
                 if (ZongCaiDan.人口增长倍率[__4] == 1f && ZongCaiDan.民怨增长倍率[__4] == 1f && 封倍 == 1f) return;   // 都为 1 就省掉开销
                 城市封倍 = 封倍;
                 城市 = __4;
-                var 想 = Mainload.CityData_now[__4][0];
-                原人口 = ZongCaiDan.取整(想[7]);
-                原民怨 = ZongCaiDan.取整(想[8]);
+                var 城数据 = Mainload.CityData_now[__4][0];
+                原人口 = ZongCaiDan.取整(城数据[7]);
+                原民怨 = ZongCaiDan.取整(城数据[8]);
                 有效 = true;
             } catch { }
         }
@@ -130,28 +130,28 @@ namespace CybeRix {
                 // Non-positive multipliers are treated as 1.
                 if (人口倍 <= 0f) 人口倍 = 1f;
                 if (民怨倍 <= 0f) 民怨倍 = 1f;
-                var 想 = Mainload.CityData_now[城市][0];
+                var 城数据 = Mainload.CityData_now[城市][0];
                 if (人口倍 != 1f) {
-                    int 记 = ZongCaiDan.取整(想[7]);
+                    int 记 = ZongCaiDan.取整(城数据[7]);
                     int 新 = 原人口 + Mathf.RoundToInt((记 - 原人口) * 人口倍);
                     // Population never drops below 1 however negative the scaled change is.
                     if (新 < 1) 新 = 1;
                     try {
                         // Discontent is read here before its own scaling below, so the cap uses
                         // the game's discontent value.
-                        int rmax = FormulaData.CityRenNum_Max(ZongCaiDan.取整(想[11]), ZongCaiDan.取整(想[8]));
+                        int rmax = FormulaData.CityRenNum_Max(ZongCaiDan.取整(城数据[11]), ZongCaiDan.取整(城数据[8]));
                         if (rmax > 0 && 新 > rmax) 新 = rmax;   // 再钳一次，防越过上限
                     } catch { }
-                    想[7] = 新.ToString();
+                    城数据[7] = 新.ToString();
                 }
                 if (民怨倍 != 1f) {
-                    int 记 = ZongCaiDan.取整(想[8]);
+                    int 记 = ZongCaiDan.取整(城数据[8]);
                     // Example: discontent 40 rises to 44 with multiplier 2, giving 40 + 4 × 2 =
                     // 48, then clamped to 0–100.
                     int 新 = 原民怨 + Mathf.RoundToInt((记 - 原民怨) * 民怨倍);
                     if (新 < 0) 新 = 0;
                     if (新 > 100) 新 = 100;
-                    想[8] = 新.ToString();
+                    城数据[8] = 新.ToString();
                 }
             } catch { }
         }
@@ -302,8 +302,8 @@ namespace CybeRix {
     static class 补丁_商铺营收真值 {
         static void Postfix(ShopPanelA __instance) {
             try {
-                int 从人所属商铺 = Traverse.Create(__instance).Field("ShopStreetIndex").GetValue<int>();
-                double 真 = ZongCaiDan.商铺真营收(从人所属商铺, Mainload.BuildIndex_click);
+                int 商街序号 = Traverse.Create(__instance).Field("ShopStreetIndex").GetValue<int>();
+                double 真 = ZongCaiDan.商铺真营收(商街序号, Mainload.BuildIndex_click);
                 if (double.IsNaN(真)) return;
                 double 奇 = 0d;
                 double.TryParse(Mainload.BuildInto_s[Mainload.BuildIndex_click][9], out 奇);
@@ -398,9 +398,9 @@ namespace CybeRix {
             try {
                 var 列表 = Mainload.MenKe_Now;
                 if (列表 == null || M_Index < 0 || M_Index >= 列表.Count) return;
-                var 这只 = 列表[M_Index];
-                if (这只 == null || 这只.Count <= 3) return;
-                这只[3] = "20";
+                var 门客 = 列表[M_Index];
+                if (门客 == null || 门客.Count <= 3) return;
+                门客[3] = "20";
             } catch { }
         }
     }
