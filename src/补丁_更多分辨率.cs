@@ -21,8 +21,8 @@ namespace CybeRix
             // The flag is set before the work, so a failure is not retried on later loads.
             已加 = true;
             try {
-                List<List<int>> 枚数据 = Mainload.AllFenBData;
-                if (枚数据 == null) return;
+                List<List<int>> 分辨率表 = Mainload.AllFenBData;
+                if (分辨率表 == null) return;
                 int[][] 补 = new int[][]{
                     new int[]{1024,768}, new int[]{1280,720}, new int[]{1280,800},
                     new int[]{1366,768}, new int[]{1440,900}, new int[]{1600,900},
@@ -31,12 +31,12 @@ namespace CybeRix
                 };
                 foreach (int[] d in 补) {
                     bool 有 = false;
-                    foreach (List<int> e in 枚数据)
+                    foreach (List<int> e in 分辨率表)
                         if (e != null && e.Count >= 2 && e[0] == d[0] && e[1] == d[1]) { 有 = true; break; }
-                    if (!有) 枚数据.Add(new List<int>{ d[0], d[1] });
+                    if (!有) 分辨率表.Add(new List<int>{ d[0], d[1] });
                 }
                 if (ZongCaiDan.日志 != null)
-                    ZongCaiDan.日志.LogDebug("已扩展分辨率列表，共 " + 枚数据.Count + " 项");
+                    ZongCaiDan.日志.LogDebug("已扩展分辨率列表，共 " + 分辨率表.Count + " 项");
             } catch (Exception e) {
                 if (ZongCaiDan.日志 != null)
                     ZongCaiDan.日志.LogWarning("扩展分辨率失败：" + e.Message);
