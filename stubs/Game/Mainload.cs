@@ -90,7 +90,7 @@ public static class SaveData
 
 public static class TrueRandom
 {
-    static readonly System.Random Rng = new System.Random();
+    static readonly Random Rng = new Random();
 
     /// <summary>Uniform over 0..n-1.</summary>
     public static int GetRanom(int n) { return Rng.Next(n); }
