@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 1: value types, enums, Screen, Time, Input, Cursor, Application), not the engine.
+// Stand-in for the Unity engine (value types, enums, Screen, Time, Input, Cursor, Application), not the engine.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 3: IMGUI - GUI, GUISkin, GUIStyle, Event), not the engine.
+// Stand-in for the Unity engine (IMGUI - GUI, GUISkin, GUIStyle, Event), not the engine.
 using System.Collections.Generic;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 4: the player loop - frames, input, coroutines, the drawn screen), not the engine.
+// Stand-in for the Unity engine (the player loop - frames, input, coroutines, the drawn screen), not the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 2: scene objects, components, assets, Resources), not the engine.
+// Stand-in for the Unity engine (scene objects, components, assets, Resources), not the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;

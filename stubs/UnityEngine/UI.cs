@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 5: UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.SceneManagement), not the engine.
+// Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.SceneManagement), not the engine.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
