@@ -99,7 +99,7 @@ namespace CybeRix
         private int 门客_技能筛选 = 0;             // 0全部 1巫 2医 3相 4卜 5魅 6工
         private int 门客_新增性别 = 1;
         private int 门客_新增技能 = 1;
-        private int 门客_天赋 = -1;
+        private int 门客_天赋筛选 = -1;
         private int 门客_新增天赋 = 0;       // 0无 1文 2武 3商 4艺
         private string 门客_数量输入 = "1";
         private int 门客_新增品性 = 5;      // 0随机 1骄傲 2刚正 3活泼 4善良 5真诚 6洒脱 7高冷 8自卑 9怯懦 10腼腆 11凶狠 12善变 13忧郁 14多疑

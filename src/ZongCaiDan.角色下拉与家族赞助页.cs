@@ -223,7 +223,7 @@ namespace CybeRix
             try { for (int n = AllText.Text_PinXing.Count, i = 1; i < n; i++) if (AllText.Text_PinXing[i][Mainload.SetData[4]] == "善良") return i; } catch { }
             return 5;
         }
-        private static string 品性名2(List<string> 行)
+        private static string 成员品性名(List<string> 行)
         {
             try { int v = 品性值(行); if (v <= 0 || v >= AllText.Text_PinXing.Count) v = 善良品性(); return AllText.Text_PinXing[v][Mainload.SetData[4]]; } catch { return "善良"; }
         }
@@ -246,7 +246,7 @@ namespace CybeRix
             if (画下拉(x, y, 240f, 选项, 当前, ref 品性下滚, out 选中))
             {
                 行[5] = 选中.ToString();
-                关全部下拉(); 提示文字 = "品性：" + 品性名2(行); 提示倒计时 = 240;
+                关全部下拉(); 提示文字 = "品性：" + 成员品性名(行); 提示倒计时 = 240;
             }
         }
 
@@ -255,7 +255,7 @@ namespace CybeRix
         {
             try { return int.Parse(行[4].Split('|')[2]); } catch { return 0; }
         }
-        private static string 天赋名2(List<string> 行)
+        private static string 成员天赋名(List<string> 行)
         {
             // Out-of-range talent ids display entry 1. A failed lookup returns the literal "文".
             try { int v = 天赋值(行); if (v < 0 || v >= AllText.Text_AllTianFu.Count) v = 1; return AllText.Text_AllTianFu[v][Mainload.SetData[4]]; } catch { return "文"; }
@@ -277,7 +277,7 @@ namespace CybeRix
             {
                 写资料串(行, 2, 选中.ToString());
                 写资料串(行, 3, "100");   // 数值写 100
-                关全部下拉(); 提示文字 = "天赋：" + 天赋名2(行) + "（数值 100）"; 提示倒计时 = 240;
+                关全部下拉(); 提示文字 = "天赋：" + 成员天赋名(行) + "（数值 100）"; 提示倒计时 = 240;
             }
         }
 
@@ -286,7 +286,7 @@ namespace CybeRix
         {
             try { return int.Parse(行[4].Split('|')[6]); } catch { return 0; }
         }
-        private static string 技能名2(List<string> 行)
+        private static string 成员技能名(List<string> 行)
         {
             try { return AllText.Text_AllMemberSkill[技能值(行)][Mainload.SetData[4]]; } catch { return "?"; }
         }
@@ -305,7 +305,7 @@ namespace CybeRix
             {
                 写资料串(行, 6, 选中.ToString());
                 try { 行[33] = "10"; } catch { }   // 等级默认10
-                关全部下拉(); 提示文字 = "技能：" + 技能名2(行) + "（等级 10）"; 提示倒计时 = 240;
+                关全部下拉(); 提示文字 = "技能：" + 成员技能名(行) + "（等级 10）"; 提示倒计时 = 240;
             }
         }
 

@@ -36,7 +36,7 @@ namespace CybeRix
             catch (Exception e) { 提示文字 = "加马失败：" + e.Message; 提示倒计时 = 300; }
         }
 
-        // 🔑 秘籍：给所有成年人（>=18）自动穿装备
+        // 给所有成年人（>=18）自动穿装备
         private void 自动给成年人穿装备()
         {
             try
@@ -63,7 +63,7 @@ namespace CybeRix
         /// </summary>
         private static int 马属性和(int i) { try { var 马 = Mainload.Horse_Have[i]; int s = 0; for (int k = 3; k <= 5; k++) { int v; if (int.TryParse(马[k], out v)) s += v; } return s; } catch { return 0; } }
 
-        // 🔑 秘籍：把空马槽里的马分给无马的成年族人（Horse_Have[i][6] 记骑马的人）。
+        // 把空马槽里的马分给无马的成年族人（Horse_Have[i][6] 记骑马的人）。
         // 马按三维之和从好到差分；空槽不够就不分。
         private void 自动给族人配马()
         {
@@ -457,7 +457,7 @@ namespace CybeRix
             return new Vector3(s.x, Screen.height - s.y, 0);
         }
 
-        // 🔑 把选中的「一座建筑」挪到 Alt+左键光标在地图上落到的那块地：
+        // 把选中的「一座建筑」挪到 Alt+左键光标在地图上落到的那块地：
         // 改 BuildInto_x 里该建筑的落点，再挪地图上的实例。
         private void 移动选中建筑(Vector2 鼠标)
         {

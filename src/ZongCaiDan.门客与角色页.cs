@@ -221,7 +221,7 @@ namespace CybeRix
             行y += 32;
             GUI.Label(new Rect(x, 行y + 2, 60, 28), "天赋", 正文样式);
             for (int i = -1; i < 天赋名.Length; i++)
-                if (选择钮(new Rect(x + 62 + (i + 1) * 56, 行y, 52, 28), i < 0 ? "全部" : 天赋名[i], 门客_天赋 == i)) 门客_天赋 = i;
+                if (选择钮(new Rect(x + 62 + (i + 1) * 56, 行y, 52, 28), i < 0 ? "全部" : 天赋名[i], 门客_天赋筛选 == i)) 门客_天赋筛选 = i;
             行y += 34;
 
             // A retainer passes when each filter is "all" or matches its name segment: 4 gender, 6 skill, 2 talent.
@@ -235,7 +235,7 @@ namespace CybeRix
                     if (段.Length < 7) continue;
                     if (门客_性别筛选 >= 0 && 段[4] != 门客_性别筛选.ToString()) continue;
                     if (门客_技能筛选 > 0 && 段[6] != 门客_技能筛选.ToString()) continue;
-                    if (门客_天赋 >= 0 && 段[2] != 门客_天赋.ToString()) continue;
+                    if (门客_天赋筛选 >= 0 && 段[2] != 门客_天赋筛选.ToString()) continue;
                     表.Add(门客);
                 }
             }
@@ -482,15 +482,15 @@ namespace CybeRix
             if (喜好下拉开) { 画喜好下拉(x + 62, 录顶 + 30, 行); return; }
             录顶 += 28;
             GUI.Label(new Rect(x, 录顶 + 3, 60, 26), "品性", 正文样式);
-            if (GUI.Button(new Rect(x + 62, 录顶, 键宽, 28), 品性名2(行) + " ▼", 小按钮样式)) { 关全部下拉(); 品性下拉开 = true; }
+            if (GUI.Button(new Rect(x + 62, 录顶, 键宽, 28), 成员品性名(行) + " ▼", 小按钮样式)) { 关全部下拉(); 品性下拉开 = true; }
             if (品性下拉开) { 画品性下拉(x + 62, 录顶 + 30, 行); return; }
             录顶 += 28;
             GUI.Label(new Rect(x, 录顶 + 3, 60, 26), "天赋", 正文样式);
-            if (GUI.Button(new Rect(x + 62, 录顶, 按钮宽, 28), 天赋名2(行) + "（100）▼", 小按钮样式)) { 关全部下拉(); 天赋下拉开 = true; }
+            if (GUI.Button(new Rect(x + 62, 录顶, 按钮宽, 28), 成员天赋名(行) + "（100）▼", 小按钮样式)) { 关全部下拉(); 天赋下拉开 = true; }
             if (天赋下拉开) { 画天赋下拉(x + 62, 录顶 + 30, 行); return; }
             录顶 += 28;
             GUI.Label(new Rect(x, 录顶 + 3, 60, 26), "技能", 正文样式);
-            if (GUI.Button(new Rect(x + 62, 录顶, 按钮宽, 28), 技能名2(行) + "（等级10）▼", 小按钮样式)) { 关全部下拉(); 技能下拉开 = true; }
+            if (GUI.Button(new Rect(x + 62, 录顶, 按钮宽, 28), 成员技能名(行) + "（等级10）▼", 小按钮样式)) { 关全部下拉(); 技能下拉开 = true; }
             if (技能下拉开) { 画技能下拉(x + 62, 录顶 + 30, 行); return; }
             录顶 += 28;
 

@@ -305,10 +305,10 @@ namespace CybeRix {
                 int 商街序号 = Traverse.Create(__instance).Field("ShopStreetIndex").GetValue<int>();
                 double 真 = ZongCaiDan.商铺真营收(商街序号, Mainload.BuildIndex_click);
                 if (double.IsNaN(真)) return;
-                double 奇 = 0d;
-                double.TryParse(Mainload.BuildInto_s[Mainload.BuildIndex_click][9], out 奇);
+                double 额外营收 = 0d;
+                double.TryParse(Mainload.BuildInto_s[Mainload.BuildIndex_click][9], out 额外营收);
                 // A field 9 that fails to parse adds 0.
-                long 后 = ZongCaiDan.封顶长(真 + 奇);
+                long 后 = ZongCaiDan.封顶长(真 + 额外营收);
                 var c = __instance.transform.Find("Coins").Find("Num");
                 // Text_UIA[778] is indexed by the language setting and its "@" is replaced with
                 // the formatted amount.
